@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace Nokia.CareSuite.ApplicationLauncher
+{
+    /// <summary>
+    /// Represents the method that is called OnAllNewVersionsSearched.
+    /// </summary>
+    /// <param name="sender">An object that broadcasts the event (Applications Update List).</param>
+    /// <param name="e">Event information.</param>
+    public delegate void OnAllNewVersionsSearched(object sender, EventArgs e);
+}
