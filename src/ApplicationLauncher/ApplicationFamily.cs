@@ -13,5 +13,9 @@ namespace Nokia.CareSuite.ApplicationLauncher
         /// External is used when ApplicationLauncher includes other application dependency, for example: Window Mobile SDK 6.1
         /// </summary>
         External,
+        /// <summary>
+        /// Installation is used for applications whose installation packet icon lies beside the shortcut
+        /// </summary>
+        Installation,
     }
 }

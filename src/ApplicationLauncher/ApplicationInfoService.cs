@@ -11,6 +11,7 @@ using Nokia.CareSuite.Framework.Diagnostics;
 using Nokia.CareSuite.Framework.Model;
 using Nokia.CareSuite.Framework.Service;
 using Nokia.CareSuite.ApplicationLauncher.Shell32;
+using ShellLinkCreator = Nokia.CareSuite.ApplicationLauncher.Shell32.ShellLinkCreator;
 using Nokia.CareSuite.Properties;
 
 namespace Nokia.CareSuite.ApplicationLauncher

@@ -103,10 +103,10 @@ namespace Nokia.CareSuite.ApplicationLauncher
 
                 if (info.InstallationPacket != null)
                 {
-                    // There are three outcomes: a packet and a newer version gives Available, a
-                    // packet that is not newer gives LatestVersion, and no packet gives
+                    // There are three outcomes: a packet and a newer version gives OutOfDate, a
+                    // packet that is not newer gives UpToDate, and no packet gives
                     // NotAvailable.
-                    info.UpdateStatus = newerVersionAvailable ? UpdateStatus.Available : UpdateStatus.LatestVersion;
+                    info.UpdateStatus = newerVersionAvailable ? UpdateStatus.OutOfDate : UpdateStatus.UpToDate;
                 }
                 else
                 {
@@ -264,9 +264,9 @@ namespace Nokia.CareSuite.ApplicationLauncher
             InstallationPacket installationPacket = installationPacketRepository.FindLatestPacket(int.Parse(applicationInfo.ApplicationId),
                 applicationInfo.Version, out compResult);
 
-            // Any comparison result other than Newer, including an equal version, counts as not
-            // newer.
-            newerVersionAvailable = compResult == Nokia.Enterprise.VersionComparisonResult.Newer;
+            // Any comparison result other than a greater packet version B, including an equal
+            // version, counts as not newer.
+            newerVersionAvailable = compResult == Nokia.Enterprise.VersionComparisonResult.VersionBisGreaterThanA;
 
             return installationPacket;
         }

@@ -288,6 +288,43 @@ namespace Nokia.CareSuite.ApplicationLauncher
         internal const uint INSTALLLOGMODE_SHOWDIALOG = 0x4000; // Show: always written
 
         /// <summary>
+        /// The INSTALLMESSAGE_xxx message types as an enum.
+        /// </summary>
+        internal enum INSTALLMESSAGE : uint
+        {
+            FATALEXIT = INSTALLMESSAGE_FATALEXIT,
+            ERROR = INSTALLMESSAGE_ERROR,
+            WARNING = INSTALLMESSAGE_WARNING,
+            FILESINUSE = INSTALLMESSAGE_FILESINUSE,
+            OUTOFDISKSPACE = INSTALLMESSAGE_OUTOFDISKSPACE,
+            ACTIONSTART = INSTALLMESSAGE_ACTIONSTART,
+            ACTIONDATA = INSTALLMESSAGE_ACTIONDATA,
+            PROGRESS = INSTALLMESSAGE_PROGRESS,
+            COMMONDATA = INSTALLMESSAGE_COMMONDATA
+        }
+
+        /// <summary>
+        /// The INSTALLUILEVEL_xxx levels as an enum.
+        /// </summary>
+        internal enum INSTALLUILEVEL
+        {
+            NONE = INSTALLUILEVEL_NONE
+        }
+
+        /// <summary>
+        /// The INSTALLLOGMODE_xxx flags as an enum; NONE is no flag.
+        /// </summary>
+        [Flags]
+        internal enum INSTALLLOGMODE : uint
+        {
+            NONE = 0,
+            FATALEXIT = INSTALLLOGMODE_FATALEXIT,
+            ERROR = INSTALLLOGMODE_ERROR,
+            OUTOFDISKSPACE = INSTALLLOGMODE_OUTOFDISKSPACE,
+            PROGRESS = INSTALLLOGMODE_PROGRESS
+        }
+
+        /// <summary>
         /// Enables logging.
         /// </summary>
         /// <remarks>

@@ -200,7 +200,7 @@ namespace Nokia.CareSuite.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Application Launcher.
+        ///   Looks up a localized string similar to Applications.
         /// </summary>
         internal static string ApplicationLaunchPlugInName {
             get {
@@ -248,7 +248,7 @@ namespace Nokia.CareSuite.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Application Update.
+        ///   Looks up a localized string similar to Updates.
         /// </summary>
         internal static string ApplicationUpdatePlugInName {
             get {
@@ -307,13 +307,13 @@ namespace Nokia.CareSuite.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to AutoLogin=false&lt;br&gt;AutoStart=true&lt;br&gt;HotKeyModifier=1&lt;br&gt;HotKey=82&lt;br&gt;ProxyAddress=&lt;br&gt;ProxyPort=0&lt;br&gt;ProxyUsername=&lt;br&gt;ProxyPassword=&lt;br&gt;.
+        ///   Looks up a localized string similar to &lt;Preferences&gt;&lt;HideWhenMinimized&gt;false&lt;/HideWhenMinimized&gt;&lt;MinimizeWhenApplicationIsLaunched&gt;false&lt;/MinimizeWhenApplicationIsLaunched&gt;&lt;DisplayAlwaysOnTop&gt;false&lt;/DisplayAlwaysOnTop&gt;&lt;ServerConfiguration&gt;&lt;ServerName /&gt;&lt;AuthenticationUrl /&gt;&lt;RepositoryUrl /&gt;&lt;AuthenticationMethod /&gt;&lt;AuthenticationRequired&gt;false&lt;/AuthenticationRequired&gt;&lt;/ServerConfiguration&gt;&lt;NsuProServerConfiguration&gt;&lt;ServerName /&gt;&lt;AuthenticationUrl /&gt;&lt;RepositoryUrl /&gt;&lt;AuthenticationMethod /&gt;&lt;AuthenticationRequired&gt;false&lt;/AuthenticationRequired&gt;&lt;/NsuProServerConfiguration&gt;&lt;PreviousLoginData&gt;&lt;PreviousLoginUserName /&gt;&lt;PreviousLoginUserGroup /&gt;&lt;/PreviousLoginData&gt;&lt;ProxyServer&gt;&lt;Mode&gt;None&lt;/Mode&gt;&lt;Address /&gt;&lt;Port&gt;0&lt;/Port&gt;&lt;UserName /&gt;&lt;Password /&gt;&lt;/ProxyServer&gt;&lt;/Preferences&gt;.
         /// </summary>
         internal static string DefaultUserPreferences {
             get {
-                // The entries are key=value pairs separated by a literal <br> marker, and empty
-                // values are left blank after the '='. The summary above shows the text
-                // XML-escaped, so the stored separator is "<br>", not "&lt;br&gt;".
+                // The text is an XML document whose element paths are the preference names,
+                // such as ProxyServer/Mode; LoadDefaultPreferences parses it with LoadXml. The
+                // summary above shows it XML-escaped.
                 return ResourceManager.GetString("DefaultUserPreferences", resourceCulture);
             }
         }

@@ -1,0 +1,186 @@
+/*
+ * Stand-in for the Windows Installer (msi), built as libmsi.so so that Mono resolves "msi.dll"
+ * to it.
+ *
+ * MsiInstallProduct installs nothing: a package it cannot open as a regular file returns
+ * ERROR_INSTALL_PACKAGE_OPEN_FAILED (1619). Otherwise it reads the package through and, when
+ * the external UI handler's filter asks for progress, reports it as the installer does: a reset
+ * "1: 0 2: <total> 3: 0 4: 0 " with the package size as total, then "1: 2 2: <step> 3: 0 4: 0 "
+ * steps adding up to it. A handler answering IDCANCEL or IDABORT stops the install with
+ * ERROR_INSTALL_USEREXIT (1602); otherwise it returns ERROR_SUCCESS. MsiEnableLog's file gets
+ * the messages its mode selects. Strings arrive as UTF-8, the form Mono marshals them in.
+ */
+
+#include <fcntl.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <string.h>
+#include <sys/stat.h>
+#include <unistd.h>
+
+#define ERROR_SUCCESS 0u
+#define ERROR_INVALID_PARAMETER 87u
+#define ERROR_INSTALL_USEREXIT 1602u
+#define ERROR_INSTALL_ALREADY_RUNNING 1618u
+#define ERROR_INSTALL_PACKAGE_OPEN_FAILED 1619u
+
+#define INSTALLUILEVEL_NOCHANGE 0
+#define INSTALLUILEVEL_DEFAULT 1
+
+#define INSTALLMESSAGE_PROGRESS 0x0A000000u
+/* A message type's filter and log mode bit is 1 shifted left by the type's top byte. */
+#define MESSAGE_BIT(type) (1u << ((type) >> 24))
+
+#define IDCANCEL 2
+#define IDABORT 3
+
+/* The number of progress steps reported for a package. */
+#define PROGRESS_STEPS 20
+
+typedef int (*INSTALLUI_HANDLER)(void *context, uint32_t messageType, const char *message);
+
+static int uiLevel = INSTALLUILEVEL_DEFAULT;
+static INSTALLUI_HANDLER handler;
+static uint32_t handlerFilter;
+static void *handlerContext;
+static uint32_t logMode;
+static char logFile[4096];
+static int installing;
+
+/* Sets the internal UI level and returns the previous one. */
+int MsiSetInternalUI(int dwUILevel, void **phWnd)
+{
+    int previous = uiLevel;
+
+    (void)phWnd;
+    if (dwUILevel != INSTALLUILEVEL_NOCHANGE) {
+        uiLevel = dwUILevel;
+    }
+    return previous;
+}
+
+/* Sets the external UI handler with its message filter and returns the previous handler. */
+INSTALLUI_HANDLER MsiSetExternalUI(INSTALLUI_HANDLER puiHandler, uint32_t dwMessageFilter,
+                                   void *pvContext)
+{
+    INSTALLUI_HANDLER previous = handler;
+
+    handler = puiHandler;
+    handlerFilter = dwMessageFilter;
+    handlerContext = pvContext;
+    return previous;
+}
+
+/* Sets the log file and the messages written to it; a null or empty name stops logging. */
+uint32_t MsiEnableLog(uint32_t dwLogMode, const char *szLogFile, uint32_t dwLogAttributes)
+{
+    FILE *file;
+
+    (void)dwLogAttributes;
+    if (szLogFile == NULL || szLogFile[0] == 0) {
+        logFile[0] = 0;
+        logMode = 0;
+        return ERROR_SUCCESS;
+    }
+    if (strlen(szLogFile) >= sizeof(logFile) || (file = fopen(szLogFile, "a")) == NULL) {
+        return ERROR_INVALID_PARAMETER;
+    }
+    fclose(file);
+    strcpy(logFile, szLogFile);
+    logMode = dwLogMode;
+    return ERROR_SUCCESS;
+}
+
+/* Logs a message and hands it to the handler; returns the handler's answer, 0 if none. */
+static int send_message(uint32_t messageType, const char *message)
+{
+    uint32_t bit = MESSAGE_BIT(messageType & 0xFF000000u);
+
+    if (logFile[0] != 0 && (logMode & bit) != 0) {
+        FILE *file = fopen(logFile, "a");
+        if (file != NULL) {
+            fprintf(file, "%s\n", message);
+            fclose(file);
+        }
+    }
+    if (handler != NULL && (handlerFilter & bit) != 0) {
+        return handler(handlerContext, messageType, message);
+    }
+    return 0;
+}
+
+static int progress(int field1, int64_t field2)
+{
+    char message[64];
+    int answer;
+
+    snprintf(message, sizeof(message), "1: %d 2: %lld 3: 0 4: 0 ", field1, (long long)field2);
+    answer = send_message(INSTALLMESSAGE_PROGRESS, message);
+    return answer == IDCANCEL || answer == IDABORT;
+}
+
+static uint32_t install(const char *szPackagePath)
+{
+    char buffer[65536];
+    struct stat status;
+    int64_t total, sent = 0, consumed = 0, step;
+    int fd;
+
+    if (szPackagePath == NULL) {
+        return ERROR_INVALID_PARAMETER;
+    }
+    fd = open(szPackagePath, O_RDONLY);
+    if (fd < 0) {
+        return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
+    }
+    if (fstat(fd, &status) != 0 || !S_ISREG(status.st_mode)) {
+        close(fd);
+        return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
+    }
+    /* The handler parses the fields as int, so a large package counts in kilobytes. */
+    total = status.st_size > INT32_MAX ? status.st_size / 1024 : status.st_size;
+    step = total / PROGRESS_STEPS + 1;
+    if (progress(0, total)) {
+        close(fd);
+        return ERROR_INSTALL_USEREXIT;
+    }
+    for (;;) {
+        ssize_t n = read(fd, buffer, sizeof(buffer));
+        int64_t done;
+        if (n < 0) {
+            close(fd);
+            return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
+        }
+        consumed += n;
+        done = status.st_size > INT32_MAX ? consumed / 1024 : consumed;
+        if (done > total) {
+            done = total;
+        }
+        if (done - sent >= step || (n == 0 && done > sent)) {
+            if (progress(2, done - sent)) {
+                close(fd);
+                return ERROR_INSTALL_USEREXIT;
+            }
+            sent = done;
+        }
+        if (n == 0) {
+            break;
+        }
+    }
+    close(fd);
+    return ERROR_SUCCESS;
+}
+
+/* Installs the package; only one install runs at a time. */
+uint32_t MsiInstallProduct(const char *szPackagePath, const char *szCommandLine)
+{
+    uint32_t result;
+
+    (void)szCommandLine;
+    if (__atomic_exchange_n(&installing, 1, __ATOMIC_SEQ_CST)) {
+        return ERROR_INSTALL_ALREADY_RUNNING;
+    }
+    result = install(szPackagePath);
+    __atomic_store_n(&installing, 0, __ATOMIC_SEQ_CST);
+    return result;
+}
