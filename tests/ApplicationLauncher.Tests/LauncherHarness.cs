@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Nokia.CareSuite.ApplicationLauncher.Tests
+{
+    /// <summary>
+    /// Starts the launcher through its Main, on a UI thread of its own, with its application and
+    /// preferences folders in a temporary folder.
+    /// </summary>
+    internal sealed class LauncherHarness : IDisposable
+    {
+        private static readonly object StartLock = new object();
+
+        public LauncherHarness()
+        {
+            Root = Path.Combine(Path.GetTempPath(), "launcher-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(AdminFolder);
+            Directory.CreateDirectory(UserFolder);
+            Dialogs = new List<Form>();
+        }
+
+        public string Root { get; private set; }
+
+        public string AdminFolder { get { return Path.Combine(Root, "admin"); } }
+
+        public string UserFolder { get { return Path.Combine(Root, "user"); } }
+
+        /// <summary>
+        /// Gets the per-user data folder the launcher keeps its preferences under.
+        /// </summary>
+        public string DataFolder { get { return Path.Combine(Root, "data"); } }
+
+        /// <summary>
+        /// Gets the dialogs that were shown and closed while the launcher ran.
+        /// </summary>
+        public List<Form> Dialogs { get; private set; }
+
+        /// <summary>
+        /// Decides what to do with a dialog that shows up; returns true when it handled it. By
+        /// default a dialog is recorded and closed.
+        /// </summary>
+        public Func<Form, bool> OnDialog { get; set; }
+
+        /// <summary>
+        /// Runs Main with the arguments; calls whileRunning on the UI thread once the main window
+        /// shows, then closes the window (unless whileRunning did), and returns Main's exit code.
+        /// </summary>
+        public int Run(Action<ApplicationLauncherMainframe> whileRunning, params string[] args)
+        {
+            lock (StartLock)
+            {
+                Environment.SetEnvironmentVariable("AdminApplicationLocation", AdminFolder);
+                Environment.SetEnvironmentVariable("UserApplicationLocation", UserFolder);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+                MethodInfo main = typeof(ApplicationLauncher).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+                int code = int.MinValue;
+                Exception failure = null;
+                var thread = new Thread(() =>
+                {
+                    bool done = false;
+                    Application.Idle += (sender, e) =>
+                    {
+                        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                        {
+                            if (OnDialog != null && OnDialog(dialog))
+                            {
+                                continue;
+                            }
+                            Dialogs.Add(dialog);
+                            dialog.DialogResult = DialogResult.Cancel;
+                        }
+                        var mainframe = Application.OpenForms.OfType<ApplicationLauncherMainframe>().FirstOrDefault();
+                        if (done || mainframe == null || !mainframe.Visible || Application.OpenForms.Cast<Form>().Any(f => f.Modal))
+                        {
+                            return;
+                        }
+                        done = true;
+                        try
+                        {
+                            whileRunning(mainframe);
+                        }
+                        catch (Exception exception)
+                        {
+                            failure = exception;
+                        }
+                        if (!mainframe.IsDisposed)
+                        {
+                            mainframe.Close();
+                        }
+                    };
+                    code = (int)main.Invoke(null, new object[] { args });
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                if (!thread.Join(TimeSpan.FromSeconds(60)))
+                {
+                    throw new TimeoutException("The launcher did not end.");
+                }
+                if (failure != null)
+                {
+                    throw new Exception("The check while the launcher ran failed.", failure);
+                }
+                return code;
+            }
+        }
+
+        /// <summary>
+        /// Pumps the UI thread's messages until the condition holds or the time is up.
+        /// </summary>
+        public static bool WaitFor(Func<bool> condition, int milliseconds = 15000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    return false;
+                }
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Reads a private field of the launcher's code.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(Root, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
