@@ -63,7 +63,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 var thread = new Thread(() =>
                 {
                     bool done = false;
-                    Application.Idle += (sender, e) =>
+                    EventHandler onIdle = (sender, e) =>
                     {
                         foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
                         {
@@ -93,7 +93,17 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                             mainframe.Close();
                         }
                     };
-                    code = (int)main.Invoke(null, new object[] { args });
+                    // Mono raises Application.Idle for every thread's loop, so the handler goes
+                    // with this run.
+                    Application.Idle += onIdle;
+                    try
+                    {
+                        code = (int)main.Invoke(null, new object[] { args });
+                    }
+                    finally
+                    {
+                        Application.Idle -= onIdle;
+                    }
                 });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();

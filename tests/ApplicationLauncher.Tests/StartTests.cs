@@ -1,6 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Nokia.CareSuite.ApplicationUI.Controls;
+using Nokia.CareSuite.Framework.Service;
+using Nokia.CareSuite.WinForms.Forms;
 using Xunit;
 
 namespace Nokia.CareSuite.ApplicationLauncher.Tests
@@ -29,7 +33,36 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 Assert.Equal(new[] { "About" }, helpMenu);
                 Assert.Matches(@"^© \d{4} ", version);
                 Assert.Empty(harness.Dialogs);
+                string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+                    "Nokia", "Nokia Care Suite", "Logs", "Diagnostic", "ApplicationLauncher.log");
+                Assert.Contains("Running an instance of ApplicationLauncher application.", File.ReadAllText(log));
             }
+        }
+
+        [Fact]
+        public void AStartFailureShowsTheExceptionDialogAndReturnsMinusOne()
+        {
+            using (var harness = new LauncherHarness())
+            {
+                string preferences = Path.Combine(harness.DataFolder, "ApplicationLauncher", "UserPreferences.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(preferences));
+                File.WriteAllText(preferences, "<Preferences><unclosed>");
+
+                int code = harness.Run(mainframe => { });
+
+                Assert.Equal(-1, code);
+                Assert.IsType<ExceptionDialog>(Assert.Single(harness.Dialogs));
+            }
+        }
+
+        [Fact]
+        public void ASecondStartOfTheApplicationInfoServiceIsRefused()
+        {
+            var service = new ApplicationInfoService();
+            service.StartService();
+
+            var exception = Assert.Throws<ServiceMalfunctionedException>(() => service.StartService());
+            Assert.IsType<ServiceAlreadyStartedException>(exception.InnerException);
         }
     }
 }
