@@ -63,7 +63,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 var thread = new Thread(() =>
                 {
                     bool done = false;
-                    Application.Idle += (sender, e) =>
+                    EventHandler onIdle = (sender, e) =>
                     {
                         foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
                         {
@@ -93,7 +93,10 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                             mainframe.Close();
                         }
                     };
+                    // Mono raises Idle on every UI thread, so this run's handler goes when the run ends.
+                    Application.Idle += onIdle;
                     code = (int)main.Invoke(null, new object[] { args });
+                    Application.Idle -= onIdle;
                 });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
