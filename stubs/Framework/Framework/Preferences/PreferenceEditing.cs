@@ -37,11 +37,14 @@ namespace Nokia.CareSuite.Framework.Preferences
         public static ServiceManager ServiceManager { get; set; }
 
         /// <summary>
-        /// Adds an editor.
+        /// Adds an editor, unless one with the same view is already there.
         /// </summary>
         public static void AddApplicationPreferenceEditorAttributes(CareSuitePreferencesAttribute editor)
         {
-            s_Editors.Add(editor);
+            if (!s_Editors.Exists(e => e.ViewType == editor.ViewType))
+            {
+                s_Editors.Add(editor);
+            }
         }
 
         /// <summary>
