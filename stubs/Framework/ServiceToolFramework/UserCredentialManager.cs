@@ -67,7 +67,9 @@ namespace Nokia.CareSuite.ServiceToolFramework.UserCredentialManagement
                 case ProxyMode.InternetSettings:
                     return WebRequest.GetSystemWebProxy();
                 case ProxyMode.Manual:
-                    var proxy = new WebProxy(settings.Address, int.Parse(settings.Port, CultureInfo.InvariantCulture));
+                    // The address may carry its http:// scheme, as the preferences editor accepts.
+                    string address = settings.Address.StartsWith("http://") ? settings.Address : "http://" + settings.Address;
+                    var proxy = new WebProxy(new UriBuilder(address) { Port = int.Parse(settings.Port, CultureInfo.InvariantCulture) }.Uri);
                     if (!string.IsNullOrEmpty(settings.UserName))
                     {
                         proxy.Credentials = new NetworkCredential(settings.UserName, settings.Password);
