@@ -63,9 +63,9 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 var thread = new Thread(() =>
                 {
                     bool done = false;
-                    Application.Idle += (sender, e) =>
+                    EventHandler closeDialogs = (sender, e) =>
                     {
-                        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && f.DialogResult == DialogResult.None).ToList())
                         {
                             if (OnDialog != null && OnDialog(dialog))
                             {
@@ -74,6 +74,10 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                             Dialogs.Add(dialog);
                             dialog.DialogResult = DialogResult.Cancel;
                         }
+                    };
+                    EventHandler onIdle = (sender, e) =>
+                    {
+                        closeDialogs(sender, e);
                         var mainframe = Application.OpenForms.OfType<ApplicationLauncherMainframe>().FirstOrDefault();
                         if (done || mainframe == null || !mainframe.Visible || Application.OpenForms.Cast<Form>().Any(f => f.Modal))
                         {
@@ -93,7 +97,23 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                             mainframe.Close();
                         }
                     };
-                    code = (int)main.Invoke(null, new object[] { args });
+                    // Mono raises Application.Idle for every thread's loop, so the handler goes
+                    // with this run.
+                    Application.Idle += onIdle;
+                    // Mono raises no Idle while Application.DoEvents runs, so a dialog that shows
+                    // up while WaitFor pumps is closed by a timer.
+                    var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                    timer.Tick += closeDialogs;
+                    timer.Start();
+                    try
+                    {
+                        code = (int)main.Invoke(null, new object[] { args });
+                    }
+                    finally
+                    {
+                        Application.Idle -= onIdle;
+                        timer.Dispose();
+                    }
                 });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
