@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using Nokia.CareSuite.Framework.SystemInformationProvider;
 
 namespace Nokia.CareSuite.Framework.Diagnostics
 {
@@ -91,6 +92,8 @@ namespace Nokia.CareSuite.Framework.Diagnostics
         {
             folderPath = folderPath.Replace('\\', Path.DirectorySeparatorChar);
             Directory.CreateDirectory(folderPath);
+            // The system information file is kept beside the log.
+            SystemInformationController.Folder = folderPath;
             return new FileStream(Path.Combine(folderPath, name + ".log"), FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
         }
     }

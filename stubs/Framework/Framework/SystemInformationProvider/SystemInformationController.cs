@@ -30,7 +30,8 @@ namespace Nokia.CareSuite.Framework.SystemInformationProvider
         public SystemInformationModel Model { get; private set; }
 
         /// <summary>
-        /// Gets or sets the folder of the file; the working folder when unset.
+        /// Gets or sets the folder of the file, the diagnostic log's folder once a log is opened; the
+        /// working folder when unset.
         /// </summary>
         public static string Folder { get; set; }
 
@@ -50,6 +51,8 @@ namespace Nokia.CareSuite.Framework.SystemInformationProvider
     /// </summary>
     public class SystemInformationModel
     {
+        private bool m_Created;
+
         internal void Write(string text, bool append)
         {
             string folder = SystemInformationController.Folder ?? Environment.CurrentDirectory;
@@ -62,14 +65,19 @@ namespace Nokia.CareSuite.Framework.SystemInformationProvider
             else
             {
                 File.WriteAllText(file, text);
+                m_Created = true;
             }
         }
 
         /// <summary>
-        /// Notes the process exit in the file.
+        /// Notes the process exit in the file, when this process created it.
         /// </summary>
         public void OnProcessExit(object sender, EventArgs e)
         {
+            if (!m_Created)
+            {
+                return;
+            }
             try
             {
                 Write(string.Format(CultureInfo.InvariantCulture, "Exited: {0:u}{1}", DateTime.Now, Environment.NewLine), true);
