@@ -171,9 +171,9 @@ namespace Nokia.CareSuite.WinForms.Forms
             ClientSize = BackgroundBitmap != null ? BackgroundBitmap.Size : new Size(400, 250);
             BackgroundImage = BackgroundBitmap;
             var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, Dock = DockStyle.Bottom, AutoSize = true, BackColor = Color.Transparent, Padding = new Padding(10) };
-            panel.Controls.Add(new Label { Name = "applicationNameLabel", Text = ApplicationName, AutoSize = true, Font = new Font(Font.FontFamily, 12f, FontStyle.Bold), BackColor = Color.Transparent });
-            panel.Controls.Add(new Label { Name = "versionLabel", Text = VersionInfo, AutoSize = true, BackColor = Color.Transparent });
-            panel.Controls.Add(new Label { Name = "copyrightLabel", Text = ShortCopyrightText, AutoSize = true, BackColor = Color.Transparent });
+            panel.Controls.Add(new Label { Name = "applicationNameLabel", Text = ApplicationName, ForeColor = Color.White, AutoSize = true, Font = new Font(Font.FontFamily, 12f, FontStyle.Bold), BackColor = Color.Transparent });
+            panel.Controls.Add(new Label { Name = "versionLabel", Text = VersionInfo, ForeColor = Color.White, AutoSize = true, BackColor = Color.Transparent });
+            panel.Controls.Add(new Label { Name = "copyrightLabel", Text = ShortCopyrightText, ForeColor = Color.White, AutoSize = true, BackColor = Color.Transparent });
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Name = "okButton" };
             panel.Controls.Add(ok);
             Controls.Add(panel);
