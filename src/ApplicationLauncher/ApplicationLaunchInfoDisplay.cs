@@ -192,7 +192,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
             {
                 lblApplicationVersion.Text = string.Format(
                     Nokia.CareSuite.Properties.Resources.ApplicationVersionPlaceHolder,
-                    applicationInfo.Version);
+                    applicationInfo.FriendlyName, applicationInfo.Version);
 
                 // A missing dependency replaces the version text that was just set and switches
                 // the selected gradient to the error colours.
