@@ -121,9 +121,11 @@ namespace Nokia.CareSuite.WinForms.Forms
         {
             if (choices == ChoiceSet.YesNo)
             {
-                AddButton("&No", DialogResult.No);
+                Button no = AddButton("&No", DialogResult.No);
                 AddButton("&Yes", DialogResult.Yes);
                 AcceptButton = null;
+                // Escape declines.
+                CancelButton = no;
             }
             else
             {
