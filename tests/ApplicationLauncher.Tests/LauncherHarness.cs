@@ -63,7 +63,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 var thread = new Thread(() =>
                 {
                     bool done = false;
-                    Application.Idle += (sender, e) =>
+                    EventHandler idle = (sender, e) =>
                     {
                         foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
                         {
@@ -93,7 +93,10 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                             mainframe.Close();
                         }
                     };
+                    // Mono's Idle event is shared by all threads, so each run takes its handler off.
+                    Application.Idle += idle;
                     code = (int)main.Invoke(null, new object[] { args });
+                    Application.Idle -= idle;
                 });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
