@@ -140,7 +140,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 // shown in a dialog and turned into -1.
                 CareSuiteTracer<ApplicationLauncher>.WriteError(ex, "An exception occured while running the application.");
 
-                ExceptionDialog exceptionDialog = new ExceptionDialog(Resources.StartUpErrorTitle, Resources.StartUpErrorMessage, ex);
+                ExceptionDialog exceptionDialog = new ExceptionDialog(Resources.StartUpErrorTitle, string.Format(Resources.StartUpErrorMessage, ex.Message), ex);
                 exceptionDialog.ShowDialog();
                 return -1;
             }

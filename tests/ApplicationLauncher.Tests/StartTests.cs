@@ -51,7 +51,8 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 int code = harness.Run(mainframe => { });
 
                 Assert.Equal(-1, code);
-                Assert.IsType<ExceptionDialog>(Assert.Single(harness.Dialogs));
+                var dialog = Assert.IsType<ExceptionDialog>(Assert.Single(harness.Dialogs));
+                Assert.StartsWith("Launching application failed because Application launching failed", dialog.MessageLabel.Text);
             }
         }
 
