@@ -174,7 +174,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 if (!string.IsNullOrEmpty(appInfo.Shortcut))
                 {
                     var folder = Path.GetDirectoryName(appInfo.Shortcut);
-                    var iconShortcut = folder + @"\" + iconName + ".ico";
+                    var iconShortcut = Path.Combine(folder, iconName + ".ico");
                     if (File.Exists(iconShortcut))
                     {
                         appInfo.InstallationPacketIcon = new Icon(iconShortcut, new Size(48, 48)).ToBitmap();
@@ -212,7 +212,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                     // The .info and .ico files pair with the shortcut by base name in the same
                     // folder. For example, "C:\Apps\Tool.lnk" pairs with "C:\Apps\Tool.info" and
                     // "C:\Apps\Tool.ico".
-                    var file = Path.GetDirectoryName(shortcut) + @"\" + Path.GetFileNameWithoutExtension(shortcut);
+                    var file = Path.Combine(Path.GetDirectoryName(shortcut), Path.GetFileNameWithoutExtension(shortcut));
                     var appInfoFile = file + ".info";
                     var iconFile = file + ".ico";
                     using (var link = new ShellLinkCreator.ShellLink())
