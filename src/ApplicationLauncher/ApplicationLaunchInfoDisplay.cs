@@ -192,6 +192,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
             {
                 lblApplicationVersion.Text = string.Format(
                     Nokia.CareSuite.Properties.Resources.ApplicationVersionPlaceHolder,
+                    applicationInfo.FriendlyName,
                     applicationInfo.Version);
 
                 // A missing dependency replaces the version text that was just set and switches
