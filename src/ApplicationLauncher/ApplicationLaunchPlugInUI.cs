@@ -168,7 +168,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 // and it is the only state that makes a banner click open installation.
                 case UpdatesAvailable.UpdatesFound:
                     this.NewVersionInfoVisible = true;
-                    this.NewVersionInfoText = global::Nokia.CareSuite.Properties.Resources.UpdatesAvailableText;
+                    this.NewVersionInfoText = global::Nokia.CareSuite.Properties.Resources.UpdatesAvailableTitle;
                     tblNewVersionAvailable.BackColorGradientEnd = Color.FromArgb(206, 068, 068);
                     tblNewVersionAvailable.BackColorGradientEndSelected = Color.White;
                     tblNewVersionAvailable.BackColorGradientStart = Color.FromArgb(238, 158, 158);
