@@ -651,7 +651,16 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 // same controller.
                 lock (syncObject)
                 {
-                    this.applicationUpdateService.DeleteTempDirectory(updateStartWrapper.UpdateInfo, userCredentialManager.GetCredentials(updateStartWrapper.UpdateInfo.ApplicationId));
+                    // Runs on a pool thread, where an unhandled exception would end the process;
+                    // a failure is only logged, the check reports its own.
+                    try
+                    {
+                        this.applicationUpdateService.DeleteTempDirectory(updateStartWrapper.UpdateInfo, userCredentialManager.GetCredentials(updateStartWrapper.UpdateInfo.ApplicationId));
+                    }
+                    catch (Exception ex)
+                    {
+                        CareSuiteTracer<ApplicationUpdatePlugInController>.WriteError(ex, "DeleteTempDirectory");
+                    }
                 }
             }
         }
