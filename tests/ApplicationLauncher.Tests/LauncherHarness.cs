@@ -63,7 +63,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 var thread = new Thread(() =>
                 {
                     bool done = false;
-                    Application.Idle += (sender, e) =>
+                    EventHandler onIdle = (sender, e) =>
                     {
                         foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
                         {
@@ -93,7 +93,16 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                             mainframe.Close();
                         }
                     };
-                    code = (int)main.Invoke(null, new object[] { args });
+                    // Mono keeps Application.Idle for all threads, so the handler goes with the run.
+                    Application.Idle += onIdle;
+                    try
+                    {
+                        code = (int)main.Invoke(null, new object[] { args });
+                    }
+                    finally
+                    {
+                        Application.Idle -= onIdle;
+                    }
                 });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();

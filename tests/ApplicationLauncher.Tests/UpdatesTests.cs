@@ -123,9 +123,10 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
 
         /// <summary>
         /// Creates the application and the repository with the packet list (none if null) and a
-        /// 4 MB packet file; the user group needs a login from the accepted lines if given.
+        /// 4 MB packet file; the user groups (by default one, "Main") need a login from the
+        /// accepted lines if given.
         /// </summary>
-        public static void Create(LauncherHarness harness, string packets, string acceptedLogins = null)
+        public static void Create(LauncherHarness harness, string packets, string acceptedLogins = null, params string[] groups)
         {
             string tool = Directory.CreateDirectory(Path.Combine(harness.Root, "tool")).FullName;
             string repository = Directory.CreateDirectory(Path.Combine(harness.Root, "repo")).FullName;
@@ -141,11 +142,12 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             string accepted = Path.Combine(harness.Root, "accepted.txt");
             File.WriteAllText(accepted, acceptedLogins ?? string.Empty);
             File.WriteAllText(Path.Combine(tool, "usergroupsconfiguration.cfg"),
-                "<ServerConfigurations><ServerConfiguration><Name>Main</Name>" +
-                "<AuthenticationUrl>" + new System.Uri(accepted) + "</AuthenticationUrl>" +
-                "<RepositoryUrl>" + new System.Uri(repository + "/") + "</RepositoryUrl>" +
-                "<AuthenticationRequired>" + (acceptedLogins != null ? "true" : "false") + "</AuthenticationRequired>" +
-                "</ServerConfiguration></ServerConfigurations>");
+                "<ServerConfigurations>" + string.Concat((groups.Length > 0 ? groups : new[] { "Main" }).Select(group =>
+                    "<ServerConfiguration><Name>" + group + "</Name>" +
+                    "<AuthenticationUrl>" + new System.Uri(accepted) + "</AuthenticationUrl>" +
+                    "<RepositoryUrl>" + new System.Uri(repository + "/") + "</RepositoryUrl>" +
+                    "<AuthenticationRequired>" + (acceptedLogins != null ? "true" : "false") + "</AuthenticationRequired>" +
+                    "</ServerConfiguration>")) + "</ServerConfigurations>");
             using (var link = new ShellLink())
             {
                 link.Path = Path.Combine(tool, "DemoTool.exe");
