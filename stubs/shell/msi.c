@@ -3,12 +3,16 @@
  * to it.
  *
  * MsiInstallProduct installs nothing: a package it cannot open as a regular file returns
- * ERROR_INSTALL_PACKAGE_OPEN_FAILED (1619). Otherwise it reads the package through and, when
- * the external UI handler's filter asks for progress, reports it as the installer does: a reset
- * "1: 0 2: <total> 3: 0 4: 0 " with the package size as total, then "1: 2 2: <step> 3: 0 4: 0 "
- * steps adding up to it. A handler answering IDCANCEL or IDABORT stops the install with
- * ERROR_INSTALL_USEREXIT (1602); otherwise it returns ERROR_SUCCESS. MsiEnableLog's file gets
- * the messages its mode selects. Strings arrive as UTF-8, the form Mono marshals them in.
+ * ERROR_INSTALL_PACKAGE_OPEN_FAILED (1619). Otherwise it reads the package through twice, as
+ * the installer first generates its script and then runs it, and, when the external UI handler's
+ * filter asks for progress, reports each pass as the installer does: a reset
+ * "1: 0 2: <total> 3: 0 4: <1 while generating the script, else 0> " with the package size as
+ * total, then "1: 2 2: <step> 3: 0 4: 0 " steps adding up to it. A handler answering IDCANCEL
+ * or IDABORT stops the install with ERROR_INSTALL_USEREXIT (1602). A package that starts with
+ * "REBOOT=Force" asks for a restart: the result is then ERROR_SUCCESS_REBOOT_REQUIRED (3010)
+ * with "REBOOT=ReallySuppress" on the command line, else ERROR_SUCCESS_REBOOT_INITIATED (1641);
+ * any other package gives ERROR_SUCCESS. MsiEnableLog's file gets the messages its mode
+ * selects. Strings arrive as UTF-8, the form Mono marshals them in.
  */
 
 #include <fcntl.h>
@@ -23,6 +27,10 @@
 #define ERROR_INSTALL_USEREXIT 1602u
 #define ERROR_INSTALL_ALREADY_RUNNING 1618u
 #define ERROR_INSTALL_PACKAGE_OPEN_FAILED 1619u
+#define ERROR_SUCCESS_REBOOT_INITIATED 1641u
+#define ERROR_SUCCESS_REBOOT_REQUIRED 3010u
+
+#define REBOOT_MARK "REBOOT=Force"
 
 #define INSTALLUILEVEL_NOCHANGE 0
 #define INSTALLUILEVEL_DEFAULT 1
@@ -109,27 +117,69 @@ static int send_message(uint32_t messageType, const char *message)
     return 0;
 }
 
-static int progress(int field1, int64_t field2)
+static int progress(int field1, int64_t field2, int field4)
 {
     char message[64];
     int answer;
 
-    snprintf(message, sizeof(message), "1: %d 2: %lld 3: 0 4: 0 ", field1, (long long)field2);
+    snprintf(message, sizeof(message), "1: %d 2: %lld 3: 0 4: %d ", field1, (long long)field2, field4);
     answer = send_message(INSTALLMESSAGE_PROGRESS, message);
     return answer == IDCANCEL || answer == IDABORT;
 }
 
-static uint32_t install(const char *szPackagePath)
+/* Reads the open package through once, reporting the pass; returns an error code or, at the
+ * end, ERROR_SUCCESS with *reboot telling whether the package starts with the restart mark. */
+static uint32_t pass(int fd, const struct stat *status, int script, int *reboot)
 {
     char buffer[65536];
-    struct stat status;
     int64_t total, sent = 0, consumed = 0, step;
-    int fd;
+
+    if (lseek(fd, 0, SEEK_SET) != 0) {
+        return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
+    }
+    /* The handler parses the fields as int, so a large package counts in kilobytes. */
+    total = status->st_size > INT32_MAX ? status->st_size / 1024 : status->st_size;
+    step = total / PROGRESS_STEPS + 1;
+    if (progress(0, total, script)) {
+        return ERROR_INSTALL_USEREXIT;
+    }
+    for (;;) {
+        ssize_t n = read(fd, buffer, sizeof(buffer));
+        int64_t done;
+        if (n < 0) {
+            return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
+        }
+        if (consumed == 0) {
+            *reboot = n >= (ssize_t)strlen(REBOOT_MARK) && memcmp(buffer, REBOOT_MARK, strlen(REBOOT_MARK)) == 0;
+        }
+        consumed += n;
+        done = status->st_size > INT32_MAX ? consumed / 1024 : consumed;
+        if (done > total) {
+            done = total;
+        }
+        if (done - sent >= step || (n == 0 && done > sent)) {
+            if (progress(2, done - sent, 0)) {
+                return ERROR_INSTALL_USEREXIT;
+            }
+            sent = done;
+        }
+        if (n == 0) {
+            return ERROR_SUCCESS;
+        }
+    }
+}
+
+static uint32_t install(const char *szPackagePath, const char *szCommandLine)
+{
+    struct stat status;
+    uint32_t result;
+    int fd, reboot = 0;
 
     if (szPackagePath == NULL) {
         return ERROR_INVALID_PARAMETER;
     }
-    fd = open(szPackagePath, O_RDONLY);
+    /* Not blocking, so that a special file such as a pipe is refused rather than waited on. */
+    fd = open(szPackagePath, O_RDONLY | O_NONBLOCK);
     if (fd < 0) {
         return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
     }
@@ -137,38 +187,16 @@ static uint32_t install(const char *szPackagePath)
         close(fd);
         return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
     }
-    /* The handler parses the fields as int, so a large package counts in kilobytes. */
-    total = status.st_size > INT32_MAX ? status.st_size / 1024 : status.st_size;
-    step = total / PROGRESS_STEPS + 1;
-    if (progress(0, total)) {
-        close(fd);
-        return ERROR_INSTALL_USEREXIT;
-    }
-    for (;;) {
-        ssize_t n = read(fd, buffer, sizeof(buffer));
-        int64_t done;
-        if (n < 0) {
-            close(fd);
-            return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
-        }
-        consumed += n;
-        done = status.st_size > INT32_MAX ? consumed / 1024 : consumed;
-        if (done > total) {
-            done = total;
-        }
-        if (done - sent >= step || (n == 0 && done > sent)) {
-            if (progress(2, done - sent)) {
-                close(fd);
-                return ERROR_INSTALL_USEREXIT;
-            }
-            sent = done;
-        }
-        if (n == 0) {
-            break;
-        }
+    result = pass(fd, &status, 1, &reboot);
+    if (result == ERROR_SUCCESS) {
+        result = pass(fd, &status, 0, &reboot);
     }
     close(fd);
-    return ERROR_SUCCESS;
+    if (result == ERROR_SUCCESS && reboot) {
+        result = szCommandLine != NULL && strstr(szCommandLine, "REBOOT=ReallySuppress") != NULL
+            ? ERROR_SUCCESS_REBOOT_REQUIRED : ERROR_SUCCESS_REBOOT_INITIATED;
+    }
+    return result;
 }
 
 /* Installs the package; only one install runs at a time. */
@@ -176,11 +204,10 @@ uint32_t MsiInstallProduct(const char *szPackagePath, const char *szCommandLine)
 {
     uint32_t result;
 
-    (void)szCommandLine;
     if (__atomic_exchange_n(&installing, 1, __ATOMIC_SEQ_CST)) {
         return ERROR_INSTALL_ALREADY_RUNNING;
     }
-    result = install(szPackagePath);
+    result = install(szPackagePath, szCommandLine);
     __atomic_store_n(&installing, 0, __ATOMIC_SEQ_CST);
     return result;
 }
