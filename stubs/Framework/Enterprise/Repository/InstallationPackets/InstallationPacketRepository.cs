@@ -1,11 +1,13 @@
 // Replacement for the enterprise library's installation packet repository. A repository is a
 // folder, reached through file:// or http://, holding packets.xml:
 // <Packets><Packet><PacketId/><ApplicationId/><Version/><File/></Packet>...</Packets>
-// with each packet's file beside it.
+// with each packet's file beside it. A downloaded file is marked as a program, as any download
+// is on Windows, so that an installer other than a Windows Installer package can be started.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 
 namespace Nokia.Enterprise.Repository.InstallationPackets
@@ -138,6 +140,11 @@ namespace Nokia.Enterprise.Repository.InstallationPackets
             {
                 return null;
             }
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                // rwxr-xr-x
+                chmod(target, 493);
+            }
             Raise(InstallationPacketDownloadCompleted, new InstallationPacketDownloadCompletedEventArgs());
             return target;
         }
@@ -193,6 +200,9 @@ namespace Nokia.Enterprise.Repository.InstallationPackets
             }
             return request;
         }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int chmod(string path, uint mode);
 
         private void Raise<TArgs>(EventHandler<TArgs> handler, TArgs args) where TArgs : EventArgs
         {
