@@ -389,7 +389,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
             if (e.Restart)
             {
                 SetUpdateStatusToUi(UpdateStatus.Downloaded, 0, null);
-                lblUpdateStatus.Text = string.Format(texts.GetString("StatusWithDetailText"), ApplicationUpdatePlugInUIResources.ErrorWarning, e.Message);
+                // The status line has room for one line of the message.
+                lblUpdateStatus.Text = string.Format(texts.GetString("StatusWithDetailText"), ApplicationUpdatePlugInUIResources.ErrorWarning, e.Message.Replace('\n', ' '));
                 return;
             }
 

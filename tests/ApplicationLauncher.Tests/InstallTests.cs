@@ -1,0 +1,93 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using Nokia.CareSuite.UserControls.ApplicationUpdate;
+using Xunit;
+
+namespace Nokia.CareSuite.ApplicationLauncher.Tests
+{
+    public class InstallTests
+    {
+        [Fact]
+        public void InstallOfADownloadedMsiShowsProgressToTheTotalEndsInstalledAndRemovesIt()
+        {
+            using (var harness = new LauncherHarness())
+            {
+                UpdateFixture.Create(harness, UpdateFixture.Packet("2014.1.0.0"));
+                InstallationProgressEventArgs last = null;
+                string status = null;
+                bool left = true;
+                harness.Run(mainframe =>
+                {
+                    ApplicationUpdateInfoDisplay display = UpdateFixture.ShowDisplay(mainframe);
+                    UpdateFixture.CheckThenClick(display);
+                    LauncherHarness.WaitFor(() => !display.UpdateLock);
+                    mainframe.MainframeController.ApplicationCore.ServiceManager.GetService<ApplicationInstallService>()
+                        .InstallationProgress += (sender, e) => last = e;
+                    UpdateFixture.Click(display);
+                    LauncherHarness.WaitFor(() => !display.UpdateLock);
+                    status = UpdateFixture.Status(display);
+                    left = File.Exists(UpdateFixture.DownloadedPacket);
+                });
+
+                Assert.Equal(ApplicationUpdatePlugInUIResources.InstallationComplete, status);
+                Assert.Equal(4 << 20, last.Total);
+                Assert.Equal(last.Total, last.SoFar);
+                Assert.False(left);
+            }
+        }
+
+        [Theory]
+        [InlineData("0", 0, 30)]
+        [InlineData("1", 100, 70)]
+        public void ProgressRunsForwardFromZeroOrBackwardFromTheTotal(string backward, int afterReset, int afterStep)
+        {
+            var service = new ApplicationInstallService(null);
+            MethodInfo handleProgress = typeof(ApplicationInstallService).GetMethod("HandleProgress", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            handleProgress.Invoke(service, new object[] { 0x0A000000u, "1: 0 2: 100 3: " + backward + " 4: 0 " });
+            int reset = LauncherHarness.Field<int>(service, "progress");
+            handleProgress.Invoke(service, new object[] { 0x0A000000u, "1: 2 2: 30 3: 0 4: 0 " });
+
+            Assert.Equal(afterReset, reset);
+            Assert.Equal(afterStep, LauncherHarness.Field<int>(service, "progress"));
+        }
+
+        [Theory]
+        [InlineData("REBOOT=Force", null, "Succes, but reboot of the host is required.")]
+        [InlineData(null, "Database could not be opened.", null)]
+        public void ARestartCountsAsSuccessAndAnUnopenablePackageFailsWithTheInstallersMessage(string package, string failure, string warning)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".msi");
+            if (package != null)
+            {
+                File.WriteAllText(path, package);
+            }
+            else
+            {
+                // A pipe exists as a file but is no package the installer can open.
+                Process.Start("mkfifo", path).WaitForExit();
+            }
+            var service = new ApplicationInstallService(null);
+            string failed = null, warned = null;
+            bool finished = false;
+            service.InstallationProgress += (sender, e) => warned = e.Type == ProgressType.Warning ? e.Message : warned;
+            service.InstallationFailed += (sender, e) => failed = e.Message;
+            service.InstallationFinished += (sender, e) => finished = true;
+
+            service.InstallPacket(new ApplicationUpdateInfo(new ApplicationInfo { FriendlyName = "Demo Tool" }, null) { InstallationExecutablePath = path }, null);
+
+            Assert.Equal(failure, failed);
+            Assert.Equal(warning, warned);
+            Assert.Equal(failure == null, finished);
+            Assert.False(File.Exists(path));
+        }
+
+        [Fact]
+        public void AnUpdateWithoutInstallerPathIsRefused()
+        {
+            Assert.Throws<ArgumentNullException>(() => new ApplicationInstallService(null).InstallPacket(new ApplicationUpdateInfo(new ApplicationInfo(), null), null));
+        }
+    }
+}
