@@ -846,10 +846,17 @@ namespace Nokia.CareSuite.ApplicationLauncher
             // Check if the process is already running, only one instance should be allowed.
             foreach (System.Diagnostics.Process p in localAll)
             {
-                if (p.ProcessName == replace)
+                try
                 {
-                    applicationIsRunning = true;
-                    break;
+                    if (p.ProcessName == replace)
+                    {
+                        applicationIsRunning = true;
+                        break;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // The process ended after the list was taken, and its name can no longer be read.
                 }
             }
             return applicationIsRunning;
