@@ -18,16 +18,12 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 InstallationProgressEventArgs last = null;
                 string status = null;
                 bool left = true;
-                harness.Run(mainframe =>
+                UpdateFixture.Run(harness, display =>
                 {
-                    ApplicationUpdateInfoDisplay display = UpdateFixture.ShowDisplay(mainframe);
-                    UpdateFixture.CheckThenClick(display);
-                    LauncherHarness.WaitFor(() => !display.UpdateLock);
-                    mainframe.MainframeController.ApplicationCore.ServiceManager.GetService<ApplicationInstallService>()
-                        .InstallationProgress += (sender, e) => last = e;
                     UpdateFixture.Click(display);
-                    LauncherHarness.WaitFor(() => !display.UpdateLock);
-                    status = UpdateFixture.Status(display);
+                    UpdateFixture.Click(display);
+                    UpdateFixture.Service<ApplicationInstallService>(display).InstallationProgress += (sender, e) => last = e;
+                    status = UpdateFixture.Click(display);
                     left = File.Exists(UpdateFixture.DownloadedPacket);
                 });
 

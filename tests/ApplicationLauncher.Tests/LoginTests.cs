@@ -16,19 +16,16 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 UpdateFixture.Create(harness, UpdateFixture.Packet("2014.1.0.0"), "anna:secret");
                 var errors = new List<string>();
                 harness.OnDialog = dialog => Answer(dialog, errors, false, "wrong", "secret");
-                string firstAction = null, status = null;
+                string action = null, status = null;
                 UserCredential credential = null;
-                harness.Run(mainframe =>
+                UpdateFixture.Run(harness, display =>
                 {
-                    ApplicationUpdateInfoDisplay display = UpdateFixture.ShowDisplay(mainframe);
-                    firstAction = LauncherHarness.Field<Button>(display, "btnAction").Text;
-                    UpdateFixture.Click(display);
-                    LauncherHarness.WaitFor(() => !display.UpdateLock);
-                    status = UpdateFixture.Status(display);
-                    credential = mainframe.MainframeController.ApplicationCore.ServiceManager.GetService<UserCredentialManager>().GetCredentials(42);
+                    action = LauncherHarness.Field<Button>(display, "btnAction").Text;
+                    status = UpdateFixture.Click(display);
+                    credential = UpdateFixture.Service<UserCredentialManager>(display).GetCredentials(42);
                 });
 
-                Assert.Equal("Login", firstAction);
+                Assert.Equal("Login", action);
                 Assert.Equal(new[] { "The user name or the password is not correct." }, errors);
                 Assert.Equal("Demo Tool new version available: 2014.1.0.0", status);
                 Assert.Equal("anna", credential.Login);
@@ -42,7 +39,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             {
                 UpdateFixture.Create(harness, UpdateFixture.Packet("2014.1.0.0"), "anna:secret", "Main", "Other");
                 harness.OnDialog = dialog => Answer(dialog, new List<string>(), true, "secret");
-                harness.Run(mainframe => UpdateFixture.Click(UpdateFixture.ShowDisplay(mainframe)));
+                UpdateFixture.Run(harness, display => UpdateFixture.Click(display));
 
                 string[] filled = null;
                 bool main = false, other = true;
@@ -52,14 +49,11 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                     dialog.DialogResult = DialogResult.Cancel;
                     return true;
                 };
-                harness.Run(mainframe =>
+                UpdateFixture.Run(harness, display =>
                 {
-                    ApplicationUpdateInfoDisplay display = UpdateFixture.ShowDisplay(mainframe);
                     UpdateFixture.Click(display);
-                    var updates = LauncherHarness.Field<ApplicationUpdatePlugInUI>(mainframe, "applicationUpdatePlugInUI");
-                    var controller = LauncherHarness.Field<ApplicationUpdatePlugInController>(updates, "controller");
-                    main = controller.CheckSavedCredentials(display, 42, "MAIN");
-                    other = controller.CheckSavedCredentials(display, 42, "Other");
+                    main = UpdateFixture.Controller(display).CheckSavedCredentials(display, 42, "MAIN");
+                    other = UpdateFixture.Controller(display).CheckSavedCredentials(display, 42, "Other");
                 });
 
                 Assert.Equal(new[] { "anna", "secret" }, filled);
@@ -69,19 +63,14 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
         }
 
         /// <summary>
-        /// Logs in as anna with the passwords in turn, noting the error the dialog shows after
-        /// each refused one.
+        /// Logs in as anna with the passwords in turn, noting the error shown after a refused one.
         /// </summary>
         private static bool Answer(Form dialog, List<string> errors, bool remember, params string[] passwords)
         {
             var login = dialog as CareSuiteLoginDialog;
-            if (login == null)
+            if (login == null || login.DialogResult != DialogResult.None)
             {
-                return false;
-            }
-            if (login.DialogResult != DialogResult.None)
-            {
-                return true;
+                return login != null;
             }
             Control error = dialog.Controls.Find("errorLabel", true)[0];
             if (error.Visible)

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -19,14 +20,11 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 UpdateFixture.Create(harness, UpdateFixture.Packet("2014.1.0.0"));
                 bool bannerBefore = true, bannerAfter = false;
                 string status = null;
-                harness.Run(mainframe =>
+                UpdateFixture.Run(harness, display =>
                 {
-                    var launchView = LauncherHarness.Field<ApplicationLaunchPlugInUI>(mainframe, "applicationLaunchPlugInUI");
+                    var launchView = LauncherHarness.Field<ApplicationLaunchPlugInUI>(display.FindForm(), "applicationLaunchPlugInUI");
                     bannerBefore = LauncherHarness.Field<bool>(launchView, "m_UpdatesAvailable");
-                    ApplicationUpdateInfoDisplay display = UpdateFixture.ShowDisplay(mainframe);
-                    UpdateFixture.Click(display);
-                    LauncherHarness.WaitFor(() => !display.UpdateLock);
-                    status = UpdateFixture.Status(display);
+                    status = UpdateFixture.Click(display);
                     bannerAfter = LauncherHarness.Field<bool>(launchView, "m_UpdatesAvailable");
                 });
 
@@ -42,34 +40,35 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             using (var harness = new LauncherHarness())
             {
                 UpdateFixture.Create(harness, UpdateFixture.Packet("2014.1.0.0"));
-                string downloadedStatus = null, cancelledStatus = null;
+                string downloaded = null, cancelled = null;
                 int progress = 0;
-                bool downloaded = false, leftAfterCancel = true;
-                harness.Run(mainframe =>
+                bool landed = false, left = true;
+                UpdateFixture.Run(harness, display =>
                 {
-                    ApplicationUpdateInfoDisplay display = UpdateFixture.ShowDisplay(mainframe);
-                    UpdateFixture.CheckThenClick(display);
-                    LauncherHarness.WaitFor(() => !display.UpdateLock);
-                    downloadedStatus = UpdateFixture.Status(display);
+                    UpdateFixture.Click(display);
+                    downloaded = UpdateFixture.Click(display);
                     progress = LauncherHarness.Field<ProgressBar>(display, "progressBar").Value;
-                    downloaded = File.Exists(UpdateFixture.DownloadedPacket);
+                    landed = File.Exists(UpdateFixture.DownloadedPacket);
 
-                    // The Cancel the download offers is taken before the first chunk arrives.
                     display.CheckForUpdates();
                     LauncherHarness.WaitFor(() => !display.UpdateLock);
-                    UpdateFixture.Click(display);
-                    UpdateFixture.Click(display);
+                    // The download waits for the controller's lock, so Cancel comes before its first chunk.
+                    lock (LauncherHarness.Field<object>(UpdateFixture.Controller(display), "syncObject"))
+                    {
+                        UpdateFixture.Click(display, false);
+                        UpdateFixture.Click(display, false);
+                    }
                     LauncherHarness.WaitFor(() => !display.UpdateLock);
                     LauncherHarness.WaitFor(() => false, 500);
-                    cancelledStatus = UpdateFixture.Status(display);
-                    leftAfterCancel = File.Exists(UpdateFixture.DownloadedPacket);
+                    cancelled = UpdateFixture.Status(display);
+                    left = File.Exists(UpdateFixture.DownloadedPacket);
                 });
 
-                Assert.Equal(ApplicationUpdatePlugInUIResources.DownloadedText, downloadedStatus);
+                Assert.Equal(ApplicationUpdatePlugInUIResources.DownloadedText, downloaded);
                 Assert.Equal(100, progress);
-                Assert.True(downloaded);
-                Assert.Equal(ApplicationUpdatePlugInUIResources.CancelledText, cancelledStatus);
-                Assert.False(leftAfterCancel);
+                Assert.True(landed);
+                Assert.Equal(ApplicationUpdatePlugInUIResources.CancelledText, cancelled);
+                Assert.False(left);
             }
         }
 
@@ -81,19 +80,11 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
         {
             using (var harness = new LauncherHarness())
             {
-                // "other" lists a packet of another application only; null leaves the repository
-                // without its packet list.
+                // "other" lists another application's packet only; null leaves out the packet list.
                 UpdateFixture.Create(harness, version == null ? null : version == "other"
-                    ? UpdateFixture.Packet("2014.1.0.0").Replace(">42<", ">43<")
-                    : UpdateFixture.Packet(version));
+                    ? UpdateFixture.Packet("2014.1.0.0").Replace(">42<", ">43<") : UpdateFixture.Packet(version));
                 string status = null;
-                harness.Run(mainframe =>
-                {
-                    ApplicationUpdateInfoDisplay display = UpdateFixture.ShowDisplay(mainframe);
-                    UpdateFixture.Click(display);
-                    LauncherHarness.WaitFor(() => !display.UpdateLock);
-                    status = UpdateFixture.Status(display);
-                });
+                UpdateFixture.Run(harness, display => status = UpdateFixture.Click(display));
 
                 Assert.Equal(ApplicationUpdatePlugInUIResources.ResourceManager.GetString(expected), status);
             }
@@ -101,15 +92,11 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
     }
 
     /// <summary>
-    /// An application "DemoTool" (id 42, a copy of the launcher, so version 2013.7.2.0) in the
-    /// harness's admin folder, whose one user group points at a file:// repository in the
-    /// harness's folder.
+    /// An application DemoTool (id 42, a copy of the launcher, so version 2013.7.2.0) whose user
+    /// groups point at a file:// repository with a 4 MB packet demo.msi.
     /// </summary>
     internal static class UpdateFixture
     {
-        /// <summary>
-        /// Gets where a download of the fixture's packet lands.
-        /// </summary>
         public static string DownloadedPacket
         {
             get { return Path.Combine(Path.GetTempPath(), "42", "demo.msi"); }
@@ -122,14 +109,14 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
         }
 
         /// <summary>
-        /// Creates the application and the repository with the packet list (none if null) and a
-        /// 4 MB packet file; the user groups (by default one, "Main") need a login from the
-        /// accepted lines if given.
+        /// Creates the application with the packet list (none if null) and the user groups (by
+        /// default "Main"), which need a login from the accepted lines if given.
         /// </summary>
         public static void Create(LauncherHarness harness, string packets, string acceptedLogins = null, params string[] groups)
         {
             string tool = Directory.CreateDirectory(Path.Combine(harness.Root, "tool")).FullName;
             string repository = Directory.CreateDirectory(Path.Combine(harness.Root, "repo")).FullName;
+            string accepted = Path.Combine(harness.Root, "accepted.txt");
             File.Copy(typeof(ApplicationLauncher).Assembly.Location, Path.Combine(tool, "DemoTool.exe"));
             if (packets != null)
             {
@@ -139,15 +126,13 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             {
                 packet.SetLength(4 << 20);
             }
-            string accepted = Path.Combine(harness.Root, "accepted.txt");
             File.WriteAllText(accepted, acceptedLogins ?? string.Empty);
-            File.WriteAllText(Path.Combine(tool, "usergroupsconfiguration.cfg"),
-                "<ServerConfigurations>" + string.Concat((groups.Length > 0 ? groups : new[] { "Main" }).Select(group =>
-                    "<ServerConfiguration><Name>" + group + "</Name>" +
-                    "<AuthenticationUrl>" + new System.Uri(accepted) + "</AuthenticationUrl>" +
-                    "<RepositoryUrl>" + new System.Uri(repository + "/") + "</RepositoryUrl>" +
-                    "<AuthenticationRequired>" + (acceptedLogins != null ? "true" : "false") + "</AuthenticationRequired>" +
-                    "</ServerConfiguration>")) + "</ServerConfigurations>");
+            File.WriteAllText(Path.Combine(tool, "usergroupsconfiguration.cfg"), "<ServerConfigurations>" +
+                string.Concat((groups.Length > 0 ? groups : new[] { "Main" }).Select(group =>
+                    "<ServerConfiguration><Name>" + group + "</Name><AuthenticationUrl>" + new Uri(accepted) +
+                    "</AuthenticationUrl><RepositoryUrl>" + new Uri(repository + "/") + "</RepositoryUrl><AuthenticationRequired>" +
+                    (acceptedLogins != null).ToString().ToLower() + "</AuthenticationRequired></ServerConfiguration>")) +
+                "</ServerConfigurations>");
             using (var link = new ShellLink())
             {
                 link.Path = Path.Combine(tool, "DemoTool.exe");
@@ -155,42 +140,47 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             }
             using (var info = File.Create(Path.Combine(harness.AdminFolder, "DemoTool.info")))
             {
-                new XmlSerializer(typeof(ApplicationInfo)).Serialize(info, new ApplicationInfo
-                {
-                    ApplicationId = "42",
-                    InstallationPackageFriendlyName = "Demo Tool"
-                });
+                var application = new ApplicationInfo { ApplicationId = "42", InstallationPackageFriendlyName = "Demo Tool" };
+                new XmlSerializer(typeof(ApplicationInfo)).Serialize(info, application);
             }
         }
 
         /// <summary>
-        /// Opens the Updates view and gets the application's tile.
+        /// Runs the launcher and, on the UI thread, the action with the application's tile in the
+        /// Updates view.
         /// </summary>
-        public static ApplicationUpdateInfoDisplay ShowDisplay(ApplicationLauncherMainframe mainframe)
+        public static void Run(LauncherHarness harness, Action<ApplicationUpdateInfoDisplay> action)
         {
-            mainframe.SetInstallPlugInVisible();
-            var updates = LauncherHarness.Field<ApplicationUpdatePlugInUI>(mainframe, "applicationUpdatePlugInUI");
-            var display = (ApplicationUpdateInfoDisplay)LauncherHarness.Field<UserControlList>(updates, "userControlList1").Items.Single().Control;
-            LauncherHarness.WaitFor(() => display.Visible);
-            return display;
+            harness.Run(mainframe =>
+            {
+                mainframe.SetInstallPlugInVisible();
+                var updates = LauncherHarness.Field<ApplicationUpdatePlugInUI>(mainframe, "applicationUpdatePlugInUI");
+                var display = (ApplicationUpdateInfoDisplay)LauncherHarness.Field<UserControlList>(updates, "userControlList1").Items.Single().Control;
+                LauncherHarness.WaitFor(() => display.Visible);
+                action(display);
+            });
         }
 
         /// <summary>
-        /// Clicks the tile's action button.
+        /// Clicks the tile's action button, if asked waits until the action has ended, and gives
+        /// the status line.
         /// </summary>
-        public static void Click(ApplicationUpdateInfoDisplay display)
+        public static string Click(ApplicationUpdateInfoDisplay display, bool wait = true)
         {
             LauncherHarness.Field<Button>(display, "btnAction").PerformClick();
+            LauncherHarness.WaitFor(() => !wait || !display.UpdateLock);
+            return Status(display);
         }
 
-        /// <summary>
-        /// Checks for updates, waits for the result and clicks the action it offers.
-        /// </summary>
-        public static void CheckThenClick(ApplicationUpdateInfoDisplay display)
+        public static ApplicationUpdatePlugInController Controller(ApplicationUpdateInfoDisplay display)
         {
-            Click(display);
-            LauncherHarness.WaitFor(() => !display.UpdateLock);
-            Click(display);
+            var updates = LauncherHarness.Field<ApplicationUpdatePlugInUI>(display.FindForm(), "applicationUpdatePlugInUI");
+            return LauncherHarness.Field<ApplicationUpdatePlugInController>(updates, "controller");
+        }
+
+        public static T Service<T>(ApplicationUpdateInfoDisplay display) where T : class
+        {
+            return ((ApplicationLauncherMainframe)display.FindForm()).MainframeController.ApplicationCore.ServiceManager.GetService<T>();
         }
 
         public static string Status(ApplicationUpdateInfoDisplay display)
