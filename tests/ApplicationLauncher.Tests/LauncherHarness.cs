@@ -6,6 +6,9 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
+// The launcher's windows and its single-instance port are one per process, so tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Nokia.CareSuite.ApplicationLauncher.Tests
 {
     /// <summary>

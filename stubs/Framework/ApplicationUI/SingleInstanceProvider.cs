@@ -29,7 +29,8 @@ namespace Nokia.CareSuite.ApplicationUI
             {
                 hash = (hash ^ c) * 16777619;
             }
-            return 20000 + (int)(hash % 40000);
+            // Below 32768, where Linux hands out the local ports of outgoing connections.
+            return 20000 + (int)(hash % 12000);
         }
 
         /// <summary>

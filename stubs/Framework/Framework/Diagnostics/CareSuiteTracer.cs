@@ -48,12 +48,21 @@ namespace Nokia.CareSuite.Framework.Diagnostics
         private static readonly List<TextWriter> s_Writers = new List<TextWriter>();
 
         /// <summary>
-        /// Adds a diagnostic log.
+        /// Adds a diagnostic log, in place of one registered before for the same file.
         /// </summary>
         public static void RegisterDiagnosticTrace(TextWriter writer)
         {
+            var log = writer as DiagnosticLogTextWriter;
             lock (s_Writers)
             {
+                if (log != null)
+                {
+                    foreach (TextWriter old in s_Writers.FindAll(w => w is DiagnosticLogTextWriter && ((DiagnosticLogTextWriter)w).FilePath == log.FilePath))
+                    {
+                        s_Writers.Remove(old);
+                        old.Dispose();
+                    }
+                }
                 s_Writers.Add(writer);
             }
         }
@@ -86,7 +95,13 @@ namespace Nokia.CareSuite.Framework.Diagnostics
         public DiagnosticLogTextWriter(string folderPath, string name)
             : base(OpenLog(folderPath, name))
         {
+            FilePath = ((FileStream)BaseStream).Name;
         }
+
+        /// <summary>
+        /// Gets the path of the log file.
+        /// </summary>
+        internal string FilePath { get; private set; }
 
         private static Stream OpenLog(string folderPath, string name)
         {
