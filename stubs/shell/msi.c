@@ -11,8 +11,7 @@
  * or IDABORT stops the install with ERROR_INSTALL_USEREXIT (1602). A package that starts with
  * "REBOOT=Force" asks for a restart: the result is then ERROR_SUCCESS_REBOOT_REQUIRED (3010)
  * with "REBOOT=ReallySuppress" on the command line, else ERROR_SUCCESS_REBOOT_INITIATED (1641);
- * any other package gives ERROR_SUCCESS. MsiEnableLog's file gets the messages its mode
- * selects. Strings arrive as UTF-8, the form Mono marshals them in.
+ * any other package gives ERROR_SUCCESS. Strings arrive as UTF-8, the form Mono marshals them in.
  */
 
 #include <fcntl.h>
@@ -51,8 +50,6 @@ static int uiLevel = INSTALLUILEVEL_DEFAULT;
 static INSTALLUI_HANDLER handler;
 static uint32_t handlerFilter;
 static void *handlerContext;
-static uint32_t logMode;
-static char logFile[4096];
 static int installing;
 
 /* Sets the internal UI level and returns the previous one. */
@@ -79,38 +76,11 @@ INSTALLUI_HANDLER MsiSetExternalUI(INSTALLUI_HANDLER puiHandler, uint32_t dwMess
     return previous;
 }
 
-/* Sets the log file and the messages written to it; a null or empty name stops logging. */
-uint32_t MsiEnableLog(uint32_t dwLogMode, const char *szLogFile, uint32_t dwLogAttributes)
-{
-    FILE *file;
-
-    (void)dwLogAttributes;
-    if (szLogFile == NULL || szLogFile[0] == 0) {
-        logFile[0] = 0;
-        logMode = 0;
-        return ERROR_SUCCESS;
-    }
-    if (strlen(szLogFile) >= sizeof(logFile) || (file = fopen(szLogFile, "a")) == NULL) {
-        return ERROR_INVALID_PARAMETER;
-    }
-    fclose(file);
-    strcpy(logFile, szLogFile);
-    logMode = dwLogMode;
-    return ERROR_SUCCESS;
-}
-
-/* Logs a message and hands it to the handler; returns the handler's answer, 0 if none. */
+/* Hands a message to the handler; returns the handler's answer, 0 if none. */
 static int send_message(uint32_t messageType, const char *message)
 {
     uint32_t bit = MESSAGE_BIT(messageType & 0xFF000000u);
 
-    if (logFile[0] != 0 && (logMode & bit) != 0) {
-        FILE *file = fopen(logFile, "a");
-        if (file != NULL) {
-            fprintf(file, "%s\n", message);
-            fclose(file);
-        }
-    }
     if (handler != NULL && (handlerFilter & bit) != 0) {
         return handler(handlerContext, messageType, message);
     }
