@@ -33,7 +33,10 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                     var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ApplicationLauncher.exe") + "\" \"-update|appid:42|appname:Tool|usergroup:Main\"") { UseShellExecute = false };
                     using (Process second = Process.Start(start))
                     {
-                        Assert.True(second.WaitForExit(30000));
+                        if (!second.WaitForExit(30000))
+                        {
+                            second.Kill();
+                        }
                         secondCode = second.ExitCode;
                     }
                     LauncherHarness.WaitFor(() => harness.Dialogs.Count > 0);

@@ -40,6 +40,11 @@ namespace Nokia.CareSuite.ApplicationUI
         public static bool ReserveApplicationInstance(string key)
         {
             int port = GetPort(key);
+            // A running instance answers on the port before this one tries to bind it.
+            if (SendArguments(port))
+            {
+                return false;
+            }
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.ExclusiveAddressUse = true;
             try
@@ -78,7 +83,11 @@ namespace Nokia.CareSuite.ApplicationUI
             }
         }
 
-        private static void SendArguments(int port)
+        /// <summary>
+        /// Sends this process's arguments to the instance on the port.
+        /// </summary>
+        /// <returns>Whether an instance took them.</returns>
+        private static bool SendArguments(int port)
         {
             string[] args = Environment.GetCommandLineArgs();
             string message = string.Join(" ", args, 1, args.Length - 1);
@@ -92,9 +101,11 @@ namespace Nokia.CareSuite.ApplicationUI
                         writer.Write(message);
                     }
                 }
+                return true;
             }
             catch (SocketException)
             {
+                return false;
             }
         }
 
