@@ -119,7 +119,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                     target.DragEnter += (sender, e) => e.Effect = e.AllowedEffect;
                     target.DragDrop += (sender, e) => dropped = e.Data;
                     target.Show();
-                    LauncherHarness.WaitFor(() => false, 300);
+                    LauncherHarness.WaitFor(() => false, 1000);
                     Cursor.Position = new System.Drawing.Point(40, 40);
 
                     // The button is let go over the drop target once the drag has begun.
@@ -134,6 +134,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                     Control name = Child(tile, "lblApplicationName");
                     Call(name, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
                     Call(name, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 40, 30, 0));
+                    LauncherHarness.WaitFor(() => dropped != null, 3000);
                     target.Close();
                 });
 
