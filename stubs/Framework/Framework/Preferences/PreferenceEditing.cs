@@ -127,11 +127,8 @@ namespace Nokia.CareSuite.Framework.Preferences.Editing
     {
         public PreferenceEditViewController(ComponentPreferencesManager manager, ServiceManager serviceManager)
         {
-            PreferencesManager = manager;
             ServiceManager = serviceManager;
         }
-
-        public ComponentPreferencesManager PreferencesManager { get; private set; }
 
         public ServiceManager ServiceManager { get; private set; }
 
@@ -145,14 +142,11 @@ namespace Nokia.CareSuite.Framework.Preferences.Editing
     {
         protected PreferenceEditViewModel(ComponentPreferencesManager manager)
         {
-            PreferencesManager = manager;
         }
 
         public event EventHandler<EventArgs> DataChanged;
 
         public event EventHandler<PreferenceDataValidationErrorEventArgs> ValidationFailed;
-
-        public ComponentPreferencesManager PreferencesManager { get; private set; }
 
         /// <summary>
         /// Stores the edited values.
