@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using Nokia.CareSuite.ApplicationLauncher.Shell32.ShellLinkCreator;
 using Nokia.CareSuite.Framework.Diagnostics;
 using Nokia.CareSuite.WinForms.Controls;
 using Nokia.CareSuite.WinForms.Forms;
@@ -41,7 +40,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                     names = tiles.Select(t => TextOf(t, "lblApplicationName")).ToArray();
                     versions = tiles.Select(t => TextOf(t, "lblApplicationVersion")).ToArray();
                     Call(Child(tiles[2], "lblApplicationVersion"), "OnMouseEnter", EventArgs.Empty);
-                    description = Field<Label>(Field<Control>(mainframe, "applicationLaunchPlugInUI"), "lblSelectedApplicationDescription").Text;
+                    description = LauncherHarness.Field<Label>(LauncherHarness.Field<Control>(mainframe, "applicationLaunchPlugInUI"), "lblSelectedApplicationDescription").Text;
                 });
 
                 Assert.Equal("Flasher", first);
@@ -153,8 +152,8 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             {
                 MakeApplications(harness);
                 string tool = Path.Combine(harness.Root, "bin", "tool.sh");
-                MakeApplication(harness.AdminFolder, "Writer", tool, "", "<ApplicationId>15</ApplicationId><ApplicationDependenciesIds>12,13</ApplicationDependenciesIds>");
-                MakeApplication(harness.UserFolder, "Eraser", tool, "", "<ApplicationId>16</ApplicationId><ApplicationDependenciesIds>12,14</ApplicationDependenciesIds>");
+                LauncherHarness.MakeApplication(harness.AdminFolder, "Writer", tool, "", "<ApplicationId>15</ApplicationId><ApplicationDependenciesIds>12,13</ApplicationDependenciesIds>");
+                LauncherHarness.MakeApplication(harness.UserFolder, "Eraser", tool, "", "<ApplicationId>16</ApplicationId><ApplicationDependenciesIds>12,14</ApplicationDependenciesIds>");
                 ApplicationInfo[] infos = null;
                 harness.Run(mainframe => infos = Tiles(mainframe).Select(t => t.ApplicationInfo).ToArray());
 
@@ -168,7 +167,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
         {
             using (var harness = new LauncherHarness())
             {
-                MakeApplication(harness.UserFolder, "Launcher", LauncherPath, "", null);
+                LauncherHarness.MakeApplication(harness.UserFolder, "Launcher", LauncherPath, "", null);
                 int count = -1;
                 harness.Run(mainframe => count = Tiles(mainframe).Length);
 
@@ -182,7 +181,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             using (var harness = new LauncherHarness())
             {
                 MakeApplications(harness);
-                string shortcut = MakeApplication(harness.UserFolder, "Bad", Path.Combine(harness.Root, "bin", "tool.sh"), "", "<Updateable>perhaps</Updateable>");
+                string shortcut = LauncherHarness.MakeApplication(harness.UserFolder, "Bad", Path.Combine(harness.Root, "bin", "tool.sh"), "", "<Updateable>perhaps</Updateable>");
                 string[] names = null;
                 harness.Run(mainframe => names = Tiles(mainframe).Select(t => t.ApplicationInfo.FriendlyName).ToArray());
 
@@ -209,35 +208,16 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             File.WriteAllText(tool, "#!/bin/sh\necho \"$@\" > '" + Path.Combine(harness.Root, "launched") + "'\n");
             Process.Start("chmod", "+x '" + tool + "'").WaitForExit();
             File.WriteAllText(Path.Combine(bin, "usergroupsconfiguration.cfg"), "<ServerConfigurations />");
-            MakeApplication(harness.AdminFolder, "Flasher", tool, "--flash all",
+            LauncherHarness.MakeApplication(harness.AdminFolder, "Flasher", tool, "--flash all",
                 "<ApplicationId>12</ApplicationId><Description>Flashes phones</Description><DisplayVersionInfo>" + LauncherPath + "</DisplayVersionInfo>");
-            MakeApplication(harness.UserFolder, "Reader", tool, "--read",
+            LauncherHarness.MakeApplication(harness.UserFolder, "Reader", tool, "--read",
                 "<ApplicationId>13</ApplicationId><ApplicationDependenciesIds>12,77</ApplicationDependenciesIds><Description>Reads phones</Description>");
-            MakeApplication(harness.UserFolder, "Broken", Path.Combine(bin, "gone.sh"), "", "<ApplicationId>14</ApplicationId>");
-        }
-
-        /// <summary>
-        /// Makes the shortcut name.lnk to the target and, given its elements, name.info.
-        /// </summary>
-        private static string MakeApplication(string folder, string name, string target, string arguments, string info)
-        {
-            string shortcut = Path.Combine(folder, name + ".lnk");
-            using (var link = new ShellLink())
-            {
-                link.Path = target;
-                link.Arguments = arguments;
-                link.Save(shortcut);
-            }
-            if (info != null)
-            {
-                File.WriteAllText(Path.Combine(folder, name + ".info"), "<?xml version=\"1.0\"?><ApplicationInfo>" + info + "</ApplicationInfo>");
-            }
-            return shortcut;
+            LauncherHarness.MakeApplication(harness.UserFolder, "Broken", Path.Combine(bin, "gone.sh"), "", "<ApplicationId>14</ApplicationId>");
         }
 
         private static ApplicationLaunchInfoDisplay[] Tiles(ApplicationLauncherMainframe mainframe)
         {
-            var list = Field<UserControlList>(Field<Control>(mainframe, "applicationLaunchPlugInUI"), "userControlList1");
+            var list = LauncherHarness.Field<UserControlList>(LauncherHarness.Field<Control>(mainframe, "applicationLaunchPlugInUI"), "userControlList1");
             return list.Items.Select(i => (ApplicationLaunchInfoDisplay)i.Control).ToArray();
         }
 
@@ -254,11 +234,6 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
         private static string TextOf(Control tile, string name)
         {
             return Child(tile, name).Text;
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return LauncherHarness.Field<T>(owner, name);
         }
 
         /// <summary>

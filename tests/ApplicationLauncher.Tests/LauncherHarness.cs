@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Nokia.CareSuite.ApplicationLauncher.Shell32.ShellLinkCreator;
 
 // The launcher's windows and its single-instance port are one per process, so tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -156,6 +157,25 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Makes the shortcut name.lnk to the target and, given its elements, name.info.
+        /// </summary>
+        public static string MakeApplication(string folder, string name, string target, string arguments, string info)
+        {
+            string shortcut = Path.Combine(folder, name + ".lnk");
+            using (var link = new ShellLink())
+            {
+                link.Path = target;
+                link.Arguments = arguments;
+                link.Save(shortcut);
+            }
+            if (info != null)
+            {
+                File.WriteAllText(Path.Combine(folder, name + ".info"), "<?xml version=\"1.0\"?><ApplicationInfo>" + info + "</ApplicationInfo>");
+            }
+            return shortcut;
         }
 
         public void Dispose()

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using System.Xml.Serialization;
-using Nokia.CareSuite.ApplicationLauncher.Shell32.ShellLinkCreator;
 using Nokia.CareSuite.UserControls.ApplicationUpdate;
 using Nokia.CareSuite.WinForms.Controls;
 using Xunit;
@@ -133,16 +131,8 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                     "</AuthenticationUrl><RepositoryUrl>" + new Uri(repository + "/") + "</RepositoryUrl><AuthenticationRequired>" +
                     (acceptedLogins != null).ToString().ToLower() + "</AuthenticationRequired></ServerConfiguration>")) +
                 "</ServerConfigurations>");
-            using (var link = new ShellLink())
-            {
-                link.Path = Path.Combine(tool, "DemoTool.exe");
-                link.Save(Path.Combine(harness.AdminFolder, "DemoTool.lnk"));
-            }
-            using (var info = File.Create(Path.Combine(harness.AdminFolder, "DemoTool.info")))
-            {
-                var application = new ApplicationInfo { ApplicationId = "42", InstallationPackageFriendlyName = "Demo Tool" };
-                new XmlSerializer(typeof(ApplicationInfo)).Serialize(info, application);
-            }
+            LauncherHarness.MakeApplication(harness.AdminFolder, "DemoTool", Path.Combine(tool, "DemoTool.exe"), string.Empty,
+                "<ApplicationId>42</ApplicationId><InstallationPackageFriendlyName>Demo Tool</InstallationPackageFriendlyName>");
         }
 
         /// <summary>
