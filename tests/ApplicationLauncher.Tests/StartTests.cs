@@ -53,6 +53,8 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 Assert.Equal(-1, code);
                 var dialog = Assert.IsType<ExceptionDialog>(Assert.Single(harness.Dialogs));
                 Assert.StartsWith("Launching application failed because Application launching failed", dialog.MessageLabel.Text);
+                Assert.Contains("Error: Unexpected end of file", dialog.MessageLabel.Text);
+                Assert.DoesNotContain("{0}", dialog.MessageLabel.Text);
             }
         }
 

@@ -10,6 +10,10 @@ namespace Nokia.CareSuite.Framework.Model
     {
         public InitializationException(string message) : base(message) { }
 
-        public InitializationException(string message, Exception innerException) : base(message, innerException) { }
+        /// <summary>
+        /// The message's {0}, where it has one, takes the inner exception's message.
+        /// </summary>
+        public InitializationException(string message, Exception innerException)
+            : base(message == null || innerException == null ? message : message.Replace("{0}", innerException.Message), innerException) { }
     }
 }
