@@ -32,6 +32,13 @@ namespace Nokia.CareSuite.WinForms.Forms
         /// </summary>
         public Label MessageLabel { get; private set; }
 
+        protected override void OnLoad(EventArgs e)
+        {
+            // The label grows to show the whole message at the dialog's width.
+            MessageLabel.Height = Math.Max(MessageLabel.Height, MessageLabel.GetPreferredSize(new Size(MessageLabel.Width, 0)).Height);
+            base.OnLoad(e);
+        }
+
         protected Button AddButton(string text, DialogResult result)
         {
             var button = new Button { Text = text, DialogResult = result, Name = text.Replace("&", string.Empty) + "Button" };
