@@ -30,6 +30,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
         private int progressTotal = 0;
         private bool forwardProgress = false;
         private int progress = 0;
+        private int progressStep = 0;
         private bool scriptInProgress = false;
         
         /// <summary>
@@ -471,11 +472,12 @@ namespace Nokia.CareSuite.ApplicationLauncher
 
         private DialogResult HandleActionData(uint msg, string message)
         {
-            // Action data only triggers a progress refresh; the installer's own text is discarded,
-            // and nothing is sent before a total is known.
+            // Action data moves progress by the step of the last type-1 progress message; the
+            // installer's own text is discarded, and nothing is sent before a total is known.
             if (progressTotal > 0 && enableActionData)
             {
                 message = string.Empty;
+                progress += forwardProgress ? progressStep : -progressStep;
                 // Fire update confirm event.
                 FireInstallationProgressEvent(message, progress, progressTotal, ProgressType.Info);
             }
@@ -525,17 +527,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
                         }
                         else
                         {
-                            if (forwardProgress)
-                            {
-                                // A type-1 message also adds its step once, so progress moves when
-                                // action data is switched on.
-                                progress += int.Parse(paramArray[1]);
-                            }
-                            else
-                            {
-                                progress -= int.Parse(paramArray[1]);
-                            }
-
+                            // Field 2 is the step that each action data message adds.
+                            progressStep = int.Parse(paramArray[1]);
                             enableActionData = true;
                         }
                         break;
@@ -705,11 +698,13 @@ namespace Nokia.CareSuite.ApplicationLauncher
             {
                 // Tell Windows Installer to use the callback function for our custom UI.
                 newHandler = OnExternalUi;
-                // Only progress, disk-space, error and fatal-exit messages are requested, so the
-                // action-start, action-data, warning and common-data cases are not reached by this
-                // filter.
+                // Every message type handled in OnExternalUi but common data is requested.
                 oldHandler = MsiInstaller.MsiSetExternalUI(newHandler,
                 (uint)(MsiInstaller.INSTALLLOGMODE.PROGRESS |
+                MsiInstaller.INSTALLLOGMODE.ACTIONSTART |
+                MsiInstaller.INSTALLLOGMODE.ACTIONDATA |
+                MsiInstaller.INSTALLLOGMODE.WARNING |
+                MsiInstaller.INSTALLLOGMODE.FILESINUSE |
                 MsiInstaller.INSTALLLOGMODE.OUTOFDISKSPACE |
                 MsiInstaller.INSTALLLOGMODE.ERROR |
                 MsiInstaller.INSTALLLOGMODE.FATALEXIT), IntPtr.Zero);

@@ -115,12 +115,11 @@ namespace Nokia.CareSuite.ApplicationLauncher
             else
             {
                 this.SetUpdatesAvailableState(UpdatesAvailable.None);
-                // Every item gets the text of the one installed application, not only the item it
-                // belongs to.
+                // Every item is refreshed from its own application info.
                 DoForEach(this.userControlList1.Items, ((UserControlListItem ucli) =>
                 {
                     ApplicationLaunchInfoDisplay control = ((ApplicationLaunchInfoDisplayUserControlListItem)ucli).Control;
-                    control.Text = e.ApplicationUpdateInfo.ApplicationInfo.ToString();
+                    control.Text = control.ApplicationInfo.ToString();
                     control.UpdateApplicationVersion();
                 }));
             }

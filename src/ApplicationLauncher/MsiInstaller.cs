@@ -269,6 +269,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
         internal const uint INSTALLLOGMODE_WARNING = 0x0004; // Warning (severity 2, nonfatal)
         internal const uint INSTALLLOGMODE_USER = 0x0008; // User request syncronization (no string data)
         internal const uint INSTALLLOGMODE_INFO = 0x0010; // Status (0) or auditing (-)
+        internal const uint INSTALLLOGMODE_FILESINUSE = 0x0020; // List of files in use that need to be replaced
         internal const uint INSTALLLOGMODE_RESOLVESOURCE = 0x0040; // Request to determine a valid source location
         internal const uint INSTALLLOGMODE_OUTOFDISKSPACE = 0x0080; // Insufficient disk space
         internal const uint INSTALLLOGMODE_ACTIONSTART = 0x0100; // Start of action logging  (+)
@@ -320,7 +321,11 @@ namespace Nokia.CareSuite.ApplicationLauncher
             NONE = 0,
             FATALEXIT = INSTALLLOGMODE_FATALEXIT,
             ERROR = INSTALLLOGMODE_ERROR,
+            WARNING = INSTALLLOGMODE_WARNING,
+            FILESINUSE = INSTALLLOGMODE_FILESINUSE,
             OUTOFDISKSPACE = INSTALLLOGMODE_OUTOFDISKSPACE,
+            ACTIONSTART = INSTALLLOGMODE_ACTIONSTART,
+            ACTIONDATA = INSTALLLOGMODE_ACTIONDATA,
             PROGRESS = INSTALLLOGMODE_PROGRESS
         }
 

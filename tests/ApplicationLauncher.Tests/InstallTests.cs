@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Nokia.CareSuite.UserControls.ApplicationUpdate;
+using Nokia.CareSuite.WinForms.Controls;
 using Xunit;
 
 namespace Nokia.CareSuite.ApplicationLauncher.Tests
@@ -15,22 +18,35 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             using (var harness = new LauncherHarness())
             {
                 UpdateFixture.Create(harness, UpdateFixture.Packet("2014.1.0.0"));
-                InstallationProgressEventArgs last = null;
+                File.Copy(typeof(ApplicationLauncher).Assembly.Location, Path.Combine(harness.Root, "tool", "Other.exe"));
+                LauncherHarness.MakeApplication(harness.AdminFolder, "Other", Path.Combine(harness.Root, "tool", "Other.exe"), string.Empty, null);
+                var progress = new List<InstallationProgressEventArgs>();
                 string status = null;
                 bool left = true;
+                string[] tiles = null;
                 UpdateFixture.Run(harness, display =>
                 {
                     UpdateFixture.Click(display);
                     UpdateFixture.Click(display);
-                    UpdateFixture.Service<ApplicationInstallService>(display).InstallationProgress += (sender, e) => last = e;
+                    UpdateFixture.Service<ApplicationInstallService>(display).InstallationProgress += (sender, e) => progress.Add(e);
                     status = UpdateFixture.Click(display);
                     left = File.Exists(UpdateFixture.DownloadedPacket);
+                    LauncherHarness.WaitFor(() => false, 300);
+                    var launchView = LauncherHarness.Field<ApplicationLaunchPlugInUI>(display.FindForm(), "applicationLaunchPlugInUI");
+                    tiles = LauncherHarness.Field<UserControlList>(launchView, "userControlList1").Items.Select(item => item.Control.Text).OrderBy(text => text).ToArray();
                 });
 
                 Assert.Equal(ApplicationUpdatePlugInUIResources.InstallationComplete, status);
+                InstallationProgressEventArgs last = progress.Last();
                 Assert.Equal(4 << 20, last.Total);
                 Assert.Equal(last.Total, last.SoFar);
                 Assert.False(left);
+                // The run's action starts, and its action data moves the progress on to the total.
+                var run = progress.SkipWhile(e => e.Message != "Copying new files").Select(e => e.SoFar).ToList();
+                Assert.True(run.Count > 2);
+                Assert.Equal(run.Distinct().OrderBy(soFar => soFar), run);
+                // Each tile of the Applications view keeps its own application's name.
+                Assert.Equal(new[] { "DemoTool (2013.7.2.0)", "Other (2013.7.2.0)" }, tiles);
             }
         }
 
