@@ -273,8 +273,10 @@ namespace Nokia.CareSuite.ApplicationLauncher
 
             Exception exception = args != null && args.Exception != null ? args.Exception : null;
 
-            ExceptionDialog ed = new ExceptionDialog(ApplicationUpdatePlugInUIResources.ErrorTitle, resultDescription, exception);
-            ed.ShowDialog();
+            using (ExceptionDialog ed = new ExceptionDialog(ApplicationUpdatePlugInUIResources.ErrorTitle, resultDescription, exception))
+            {
+                ed.ShowDialog();
+            }
         }
 
         private void OnInstallationFailed(object sender, UpdateFailedEventArgs e)
@@ -418,9 +420,10 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 // the caller is not told.
                 if (!display.UpdateLock && !display.RestrictedUser)
                 {
-                    // These handlers are attached on every request, so repeated requests for the
-                    // same application attach them again and each finish event then reaches the
-                    // controller once per request.
+                    // Handlers left from an earlier request are detached first, so each finish
+                    // event reaches the controller once.
+                    display.CheckForUpdateFinished -= this.controller.OnCheckForUpdatesFinished;
+                    display.DownloadFinished -= this.controller.OnDownloadFinished;
                     display.CheckForUpdateFinished += this.controller.OnCheckForUpdatesFinished;
                     display.DownloadFinished += this.controller.OnDownloadFinished;
                     this.controller.ApplicationNameUpdateRunner = applicationName;

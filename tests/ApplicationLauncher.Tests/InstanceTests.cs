@@ -11,6 +11,7 @@ using Nokia.CareSuite.Framework;
 using Nokia.CareSuite.Properties;
 using Nokia.CareSuite.UserControls.ApplicationUpdate;
 using Nokia.CareSuite.ServiceToolFramework.UserCredentialManagement;
+using Nokia.CareSuite.WinForms.Controls;
 using Nokia.CareSuite.WinForms.Forms;
 using Xunit;
 
@@ -47,6 +48,34 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
                 Assert.Equal(0, secondCode);
                 Assert.Equal("Updates", view);
                 Assert.Equal(ApplicationUpdatePlugInUIResources.AppUpdateInfoCannotBeFound, Assert.IsType<ErrorDialog>(Assert.Single(harness.Dialogs)).MessageLabel.Text);
+            }
+        }
+
+        [Fact]
+        public void ASecondUpdateMessageForTheSameApplicationInstallsItOnce()
+        {
+            using (var harness = new LauncherHarness())
+            {
+                UpdateFixture.Create(harness, UpdateFixture.Packet("2013.7.2.0"));
+                int installs = 0;
+                string status = null;
+                harness.Run(mainframe =>
+                {
+                    var updates = LauncherHarness.Field<ApplicationUpdatePlugInUI>(mainframe, "applicationUpdatePlugInUI");
+                    var display = (ApplicationUpdateInfoDisplay)LauncherHarness.Field<UserControlList>(updates, "userControlList1").Items.Single().Control;
+                    UpdateFixture.Service<ApplicationInstallService>(display).InstallationStarted += (sender, e) => installs++;
+                    // The first message finds the application up to date, the second a new version.
+                    Receive(mainframe, "-update|appid:42|appname:Demo Tool|usergroup:Main");
+                    LauncherHarness.WaitFor(() => !display.UpdateLock);
+                    File.WriteAllText(Path.Combine(harness.Root, "repo", "packets.xml"), UpdateFixture.Packet("2014.1.0.0"));
+                    Receive(mainframe, "-update|appid:42|appname:Demo Tool|usergroup:Main");
+                    LauncherHarness.WaitFor(() => UpdateFixture.Status(display) == ApplicationUpdatePlugInUIResources.InstallationComplete);
+                    LauncherHarness.WaitFor(() => false, 1000);
+                    status = UpdateFixture.Status(display);
+                });
+
+                Assert.Equal(1, installs);
+                Assert.Equal(ApplicationUpdatePlugInUIResources.InstallationComplete, status);
             }
         }
 
