@@ -162,6 +162,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 }
 
                 errorDialog.ShowDialog(frame);
+                errorDialog.Dispose();
                 return;
             }
             else if (!application.HasAllDependencies)
@@ -205,6 +206,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 }
 
                 errorDialog.ShowDialog(frame);
+                errorDialog.Dispose();
                 return;
             }
             
@@ -234,6 +236,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
             }
 
             process.Start();
+            process.Dispose();
             
             // Minimizing happens only after Process.Start returns, so a launch that throws leaves
             // the window as it was.
@@ -331,7 +334,12 @@ namespace Nokia.CareSuite.ApplicationLauncher
             ApplicationUpdateInfoDisplay applicationUpdateInfoDisplay = null;
             try
             {
-                Thread.CurrentThread.Name = "StartApplicationUpdateThread";
+                // A pool thread keeps the name it was given for an earlier task, and a name can
+                // be set only once.
+                if (Thread.CurrentThread.Name == null)
+                {
+                    Thread.CurrentThread.Name = "StartApplicationUpdateThread";
+                }
                 var updateStartWrapper = stateInfo as UpdateStartWrapper;
                 if (updateStartWrapper != null)
                 {
@@ -392,7 +400,10 @@ namespace Nokia.CareSuite.ApplicationLauncher
             ApplicationUpdateInfoDisplay applicationUpdateInfoDisplay = null;
             try
             {
-                Thread.CurrentThread.Name = "StartInstallationThread";
+                if (Thread.CurrentThread.Name == null)
+                {
+                    Thread.CurrentThread.Name = "StartInstallationThread";
+                }
                 var installStartWrapper = stateInfo as InstallStartWrapper;
                 if (installStartWrapper != null)
                 {
@@ -555,6 +566,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 // only after CheckAndAddCredentials did not throw.
                 applicationUpdateInfoDisplay.CredentialsStored = DialogResult.OK == loginDialog.DialogResult;
             }
+            loginDialog.Dispose();
         }
 
         /// <summary>
@@ -622,17 +634,17 @@ namespace Nokia.CareSuite.ApplicationLauncher
                     }
                     catch(System.Exception ex)
                     {
-                        // Failures are only reported when a subscriber exists. With no subscriber
-                        // the exception is swallowed here, and the chain handlers stay attached.
+                        CareSuiteTracer<ApplicationUpdatePlugInController>.WriteError(ex, "CheckForUpdate");
+                        if (statusReceiver != null)
+                        {
+                            // Detaching the chain handlers stops a failed check from going on
+                            // to a download and install.
+                            statusReceiver.CheckForUpdateFinished -= this.OnCheckForUpdatesFinished;
+                            statusReceiver.DownloadFinished -= this.OnDownloadFinished;
+                        }
+                        // The subscriber shows the failure on the display.
                         if (this.installationFailed != null)
                         {
-                            if (statusReceiver != null)
-                            {
-                                // Detaching the chain handlers stops a failed check from going on
-                                // to a download and install.
-                                statusReceiver.CheckForUpdateFinished -= this.OnCheckForUpdatesFinished;
-                                statusReceiver.DownloadFinished -= this.OnDownloadFinished;
-                            }
                             UpdateFailedEventArgs ufae = new UpdateFailedEventArgs(updateStartWrapper.StatusReceiver as ApplicationUpdateInfoDisplay, ex);
                             this.installationFailed(this, ufae);
                         }
