@@ -97,15 +97,14 @@ namespace Nokia.CareSuite.ApplicationLauncher
         /// </exception>
         public override void StartService()
         {
+            // A second start is refused before the scan, and the running service stays started.
+            if (ServiceState == ServiceState.Started)
+            {
+                throw new ServiceAlreadyStartedException(Resources.ApplicationInfoAlreadyStarted);
+            }
+
             try
             {
-                // This is thrown inside the try, so a second start surfaces as a
-                // ServiceMalfunctionedException wrapping it and marks the service malfunctioned.
-                if (ServiceState == ServiceState.Started)
-                {
-                    throw new ServiceAlreadyStartedException(Resources.ApplicationInfoAlreadyStarted);
-                }
-
                 // The state is marked started only after the scan. If a folder read throws,
                 // entries added before the failure stay in the list.
                 ScanApplications();
@@ -127,6 +126,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
         public override void StopService()
         {
             base.StopService();
+            // The next start scans the folders again.
+            _applicationInfos.Clear();
             CareSuiteTracer<ApplicationInfoService>.WriteInformation("ApplicationInfoService service has stopped.");
         }
 
@@ -177,7 +178,10 @@ namespace Nokia.CareSuite.ApplicationLauncher
                     var iconShortcut = Path.Combine(folder, iconName + ".ico");
                     if (File.Exists(iconShortcut))
                     {
-                        appInfo.InstallationPacketIcon = new Icon(iconShortcut, new Size(48, 48)).ToBitmap();
+                        using (var icon = new Icon(iconShortcut, new Size(48, 48)))
+                        {
+                            appInfo.InstallationPacketIcon = icon.ToBitmap();
+                        }
                     }
                 }
 
@@ -254,11 +258,17 @@ namespace Nokia.CareSuite.ApplicationLauncher
                         // large icon.
                         if (appInfo.ApplicationFamily == ApplicationFamily.Installation && icons.Contains(iconFile))
                         {
-                            appInfo.Icon = new Icon(iconFile, new Size(48, 48)).ToBitmap();
+                            using (var icon = new Icon(iconFile, new Size(48, 48)))
+                            {
+                                appInfo.Icon = icon.ToBitmap();
+                            }
                         }
                         else //MainframeApplication
                         {
-                            appInfo.Icon = IconExtractUtility.GetFileIcon(shortcut, IconSize.Large).ToBitmap();
+                            using (var icon = IconExtractUtility.GetFileIcon(shortcut, IconSize.Large))
+                            {
+                                appInfo.Icon = icon.ToBitmap();
+                            }
                         }
 
                         FindInstallationPacketIcon(appInfo);

@@ -64,8 +64,8 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             var service = new ApplicationInfoService();
             service.StartService();
 
-            var exception = Assert.Throws<ServiceMalfunctionedException>(() => service.StartService());
-            Assert.IsType<ServiceAlreadyStartedException>(exception.InnerException);
+            Assert.Throws<ServiceAlreadyStartedException>(() => service.StartService());
+            Assert.Equal(ServiceState.Started, service.ServiceState);
         }
     }
 }

@@ -33,9 +33,10 @@ namespace Nokia.CareSuite.ApplicationLauncher.Shell32
                             (uint)Marshal.SizeOf(fileInfo),
                             NativeMethods.SHGFI_ICON |
                             NativeMethods.SHGFI_SMALLICON);
-                        // Icon.FromHandle does not take ownership of hIcon, so the caller's
-                        // Dispose does not free the native handle.
-                        icon = System.Drawing.Icon.FromHandle(fileInfo.hIcon);
+                        // Icon.FromHandle does not take ownership of hIcon, so the icon is
+                        // copied and the shell's handle destroyed.
+                        icon = (Icon)System.Drawing.Icon.FromHandle(fileInfo.hIcon).Clone();
+                        NativeMethods.DestroyIcon(fileInfo.hIcon);
                         break;
                     case IconSize.Large:
                         NativeMethods.SHGetFileInfo(fileName, 0,
@@ -43,7 +44,8 @@ namespace Nokia.CareSuite.ApplicationLauncher.Shell32
                             (uint)Marshal.SizeOf(fileInfo),
                             NativeMethods.SHGFI_ICON |
                             NativeMethods.SHGFI_LARGEICON);
-                        icon = Icon.FromHandle(fileInfo.hIcon);
+                        icon = (Icon)Icon.FromHandle(fileInfo.hIcon).Clone();
+                        NativeMethods.DestroyIcon(fileInfo.hIcon);
                         break;
                 }
             }
@@ -95,6 +97,9 @@ namespace Nokia.CareSuite.ApplicationLauncher.Shell32
             IntPtr[] phiconLarge,
             IntPtr[] phiconSmall,
             uint nIcons);
+
+            [DllImport("user32.dll")]
+            public static extern bool DestroyIcon(IntPtr hIcon);
 
             private NativeMethods()
             {
