@@ -803,6 +803,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
             // with no cancel button and a completion message.
             proc.StartInfo.Arguments = @"/V""/qb!+ LAUNCHPROGRAM=" + programToLaunch.ToString() + @"""";
             proc.Start(); 
+            proc.Dispose();
         }
 
         private bool IsMsiInstaller(string installerPath)

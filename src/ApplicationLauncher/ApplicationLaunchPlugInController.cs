@@ -185,6 +185,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                     errorDialog.TopMost = mainForm.TopMost;
                 }
                 errorDialog.ShowDialog(mainForm);
+                errorDialog.Dispose();
 
                 return;
             }
@@ -211,6 +212,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
             }
 
             p.Start();
+            p.Dispose();
 
             Preferences pref = applicationCore.ServiceManager.GetService<Preferences>();
             if (null != pref && pref.MinimizeWhenApplicationIsLaunched && null != mainForm)

@@ -118,6 +118,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
 
                 Process installationProcess = new Process() { StartInfo = { FileName = applicationUpdateInfo.InstallationExecutablePath } };
                 installationProcess.Start();
+                installationProcess.Dispose();
                 FireInstallationStartedEvent(applicationUpdateInfo);
 
             }
