@@ -310,12 +310,14 @@ namespace Nokia.CareSuite.ApplicationLauncher
             }
             else
             {
-                // Later calls only swap the two repositories. The parameters are then ignored, so
-                // the per-application repository from the first call is reused for every
-                // application.
+                // Later calls swap the per-application repository back in and give it this
+                // application's parameters.
                 InstallationPacketRepository temp = m_TempInstallationPacketRepository;
                 m_TempInstallationPacketRepository = m_InstallationPacketRepository;
                 m_InstallationPacketRepository = temp;
+                m_InstallationPacketRepository.AccessProperties.ApplicationName = applicationName;
+                m_InstallationPacketRepository.AccessProperties.ApplicationVersion = applicationVersion;
+                m_InstallationPacketRepository.AccessProperties.ServerConfiguration = serverConfiguration;
             }
         }
 
