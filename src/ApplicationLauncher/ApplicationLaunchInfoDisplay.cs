@@ -27,6 +27,12 @@ namespace Nokia.CareSuite.ApplicationLauncher
         private readonly Color errorGradientStartColor;
         private readonly Color errorGradientEndColor;
 
+        /// <summary>
+        /// Selected-state gradient colours of a tile without faults, as the designer sets them.
+        /// </summary>
+        private readonly Color normalGradientStartColor;
+        private readonly Color normalGradientEndColor;
+
         private CommandBinder commandBinder;
 
         #endregion
@@ -51,6 +57,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
 
             errorGradientStartColor = Color.FromArgb(253, 217, 217);
             errorGradientEndColor = Color.FromArgb(244, 189, 189);
+            normalGradientStartColor = tblRoot.BackColorGradientStartSelected;
+            normalGradientEndColor = tblRoot.BackColorGradientEndSelected;
 
             // Double buffer and some other style
             base.SetStyle(
@@ -201,10 +209,14 @@ namespace Nokia.CareSuite.ApplicationLauncher
                     lblApplicationVersion.Text =
                         Nokia.CareSuite.Properties.Resources.ApplicationInfo_DependencyNotFound;
                     // Only the selected-state colours change, so the error shading shows only
-                    // while the tile is selected. Nothing here restores the normal colours once
-                    // they have been set.
+                    // while the tile is selected.
                     tblRoot.BackColorGradientStartSelected = errorGradientStartColor;
                     tblRoot.BackColorGradientEndSelected = errorGradientEndColor;
+                }
+                else
+                {
+                    tblRoot.BackColorGradientStartSelected = normalGradientStartColor;
+                    tblRoot.BackColorGradientEndSelected = normalGradientEndColor;
                 }
             }
             else
