@@ -109,8 +109,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
                     systemInformationController.ProductSupportToolName = ProductSupportToolName;
                     systemInformationController.CreateSystemInfoFile();
 
-                    // This blocks until the message loop ends. The disposal below runs only on a
-                    // normal exit; an exception skips it and goes to the catch.
+                    // This blocks until the message loop ends. The disposal below runs on a normal
+                    // exit; an exception skips it and goes to the catch, which disposes too.
                     Application.Run(ApplicationContext);
 
                     CareSuiteTracer<ApplicationLauncher>.WriteInformation("Disposing an instance of ApplicationLauncher application.");
@@ -139,6 +139,15 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 // Every exception, including InitializationException, ends here: it is logged,
                 // shown in a dialog and turned into -1.
                 CareSuiteTracer<ApplicationLauncher>.WriteError(ex, "An exception occured while running the application.");
+                // The tray item and the core with its started services are released here too.
+                if (m_TrayItem != null)
+                {
+                    m_TrayItem.Dispose();
+                }
+                if (ApplicationContext != null && ApplicationContext.ApplicationCore != null)
+                {
+                    ApplicationContext.ApplicationCore.Dispose();
+                }
 
                 ExceptionDialog exceptionDialog = new ExceptionDialog(Resources.StartUpErrorTitle, string.Format(Resources.StartUpErrorMessage, ex.Message), ex);
                 exceptionDialog.ShowDialog();

@@ -76,6 +76,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
             // Clicking the balloon reveals the install page before opening the form, so the form
             // shows up on that page.
             _trayItem.BalloonTipClicked += OnBalloonTipClicked;
+            // However the main form closes, the icon goes with it.
+            _mainForm.FormClosed += OnMainFormClosed;
         }
         #endregion
 
