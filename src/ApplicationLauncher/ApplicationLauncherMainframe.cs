@@ -322,10 +322,10 @@ namespace Nokia.CareSuite.ApplicationLauncher
             // credentials. The loop ends only when credentials are saved or the user cancels.
             while (!areCredentialsValid)
             {
-
+                CareSuiteLoginDialog loginDialog = null;
                 try
                 {
-                    var loginDialog = new CareSuiteLoginDialog(serverConfigs, userName, userGroup, "Application Launcher", Properties.Resources.ApplicationIcon);
+                    loginDialog = new CareSuiteLoginDialog(serverConfigs, userName, userGroup, "Application Launcher", Properties.Resources.ApplicationIcon);
                     loginDialog.SelectedServerConfigurationChanged += this.LoginDialogSelectedServerConfigurationChanged;
                     // The handler is called once by hand so the first selected server gets its
                     // stored login before the dialog opens. Subscribing alone would fill it only
@@ -354,7 +354,6 @@ namespace Nokia.CareSuite.ApplicationLauncher
                         // The group is stored as the server configuration name, so the next dialog
                         // preselects the same server.
                         MainframeController.Preferences.PreviousLoginUserGroup = loginInformation.ServerConfiguration.Name;
-                        loginDialog.SelectedServerConfigurationChanged -= this.LoginDialogSelectedServerConfigurationChanged;
                     }
                     else
                     {
@@ -366,8 +365,19 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 catch (Exception exception)
                 {
                     string[] message = CareSuiteLoginDialog.TranslateLoginException(exception);
-                    ErrorDialog errorDialog = new ErrorDialog(message[0], message[1]);
-                    errorDialog.ShowDialog();
+                    using (ErrorDialog errorDialog = new ErrorDialog(message[0], message[1]))
+                    {
+                        errorDialog.ShowDialog();
+                    }
+                }
+                finally
+                {
+                    // Each dialog is released, with its subscription, before the next is shown.
+                    if (loginDialog != null)
+                    {
+                        loginDialog.SelectedServerConfigurationChanged -= this.LoginDialogSelectedServerConfigurationChanged;
+                        loginDialog.Dispose();
+                    }
                 }
             }
 
@@ -401,6 +411,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
             }
 
             preferencesDialog.ShowDialog(this);
+            preferencesDialog.Dispose();
         }
 
         /// <summary>
@@ -640,19 +651,21 @@ namespace Nokia.CareSuite.ApplicationLauncher
         {
             try
             {
-                // Preferences are saved before the components are released. Any exception,
-                // including one from saving, is logged and not rethrown.
+                // Preferences are saved before the components are released. An exception from
+                // saving is logged and not rethrown, and the components are released all the same.
                 MainframeController.SaveUserPreferences();
-
+            }
+            catch (System.Exception exception)
+            {
+                CareSuiteTracer<ApplicationLauncherMainframe>.WriteError(exception, "An error occurred while disposing this instance.");
+            }
+            finally
+            {
                 if (disposing && (components != null))
                 {
                     components.Dispose();
                 }
                 base.Dispose(disposing);
-            }
-            catch (System.Exception exception)
-            {
-                CareSuiteTracer<ApplicationLauncherMainframe>.WriteError(exception, "An error occurred while disposing this instance.");
             }
         }
 
