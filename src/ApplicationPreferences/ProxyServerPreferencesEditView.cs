@@ -219,8 +219,8 @@ namespace Nokia.CareSuite.ApplicationPreferences
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         private void OnPortKeyPressed( object sender, KeyPressEventArgs e )
         {
-            // update the model
-            m_Model.Port = textBoxProxyServerPort.Text;
+            // update the model, with the same check as a text change
+            OnPortTextChanged( sender, e );
         }
 
         /// <summary>
