@@ -678,7 +678,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 }
                 // Returning 0 tells Windows Installer the message was not handled, so it applies
                 // its own default.
-                return Convert.ToInt32(0);
+                return 0;
             }
         }
         #endregion
@@ -716,7 +716,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 uint installationResult = MsiInstaller.MsiInstallProduct(msiPackagePath, "REBOOT=ReallySuppress");
                 installationInProgrss.Reset();
 
-                if ((uint)installationResult != 0)
+                if (installationResult != MsiInstaller.MsiInstallerErrors.ERROR_SUCCESS)
                 {
                     Trace.TraceError("Installation has been finished!, Error code {0}", installationResult);
                     // Installation error occurred, get also error messages.
@@ -724,7 +724,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
 
                     // Codes 3010 and 1641 mean a restart is needed or was started, so they count
                     // as success and raise the finished event.
-                    if ((installationResult == 3010) || (installationResult == 1641))
+                    if ((installationResult == MsiInstaller.MsiInstallerErrors.ERROR_SUCCESS_REBOOT_REQUIRED) || (installationResult == MsiInstaller.MsiInstallerErrors.ERROR_SUCCESS_REBOOT_INITIATED))
                     {
                         // Reboot required.
                         Trace.TraceInformation("MSI package '{0}' has installed successfully, but reboot is required.", msiPackagePath);

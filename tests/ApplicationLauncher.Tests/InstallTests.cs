@@ -58,9 +58,9 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
             var service = new ApplicationInstallService(null);
             MethodInfo handleProgress = typeof(ApplicationInstallService).GetMethod("HandleProgress", BindingFlags.NonPublic | BindingFlags.Instance);
 
-            handleProgress.Invoke(service, new object[] { 0x0A000000u, "1: 0 2: 100 3: " + backward + " 4: 0 " });
+            handleProgress.Invoke(service, new object[] { MsiInstaller.INSTALLMESSAGE_PROGRESS, "1: 0 2: 100 3: " + backward + " 4: 0 " });
             int reset = LauncherHarness.Field<int>(service, "progress");
-            handleProgress.Invoke(service, new object[] { 0x0A000000u, "1: 2 2: 30 3: 0 4: 0 " });
+            handleProgress.Invoke(service, new object[] { MsiInstaller.INSTALLMESSAGE_PROGRESS, "1: 2 2: 30 3: 0 4: 0 " });
 
             Assert.Equal(afterReset, reset);
             Assert.Equal(afterStep, LauncherHarness.Field<int>(service, "progress"));

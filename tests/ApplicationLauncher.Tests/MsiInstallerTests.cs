@@ -7,7 +7,7 @@ namespace Nokia.CareSuite.ApplicationLauncher.Tests
         [Fact]
         public void FindMessageGivesTheTextOfAKnownCodeAndEmptyForAnUnknownOne()
         {
-            Assert.Equal("Database could not be opened.", MsiInstaller.MsiInstallerErrors.FindMessage(1619));
+            Assert.Equal("Database could not be opened.", MsiInstaller.MsiInstallerErrors.FindMessage(MsiInstaller.MsiInstallerErrors.ERROR_INSTALL_PACKAGE_OPEN_FAILED));
             Assert.Equal(string.Empty, MsiInstaller.MsiInstallerErrors.FindMessage(4242));
         }
     }
