@@ -152,9 +152,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
             // proxy are always used.
             repository.AccessProperties = GetServerAccessProperties(applicationUpdateInfo,userCredential);
 
-            Nokia.Enterprise.Repository.InstallationPackets.InstallationPacketRepository installationPacketRepository = repository;
-
-            ApplicationUpdateInstaller installer = new ApplicationUpdateInstaller(installationPacketRepository);         
+            ApplicationUpdateInstaller installer = new ApplicationUpdateInstaller(repository);         
 
             try
             {
@@ -283,8 +281,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
             // needs a UserGroups entry.
             repository.AccessProperties = GetServerAccessProperties(applicationUpdateInfo, userCredential);
 
-            Nokia.Enterprise.Repository.InstallationPackets.InstallationPacketRepository installationPacketRepository = repository;
-            ApplicationUpdateInstaller installer = new ApplicationUpdateInstaller(installationPacketRepository);         
+            ApplicationUpdateInstaller installer = new ApplicationUpdateInstaller(repository);         
 
             // The temp directory is named by the application id in its string form.
             installer.DeleteTempDirectory(applicationUpdateInfo.ApplicationId.ToString());
