@@ -625,7 +625,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 }
 
                 // Default returncode is OK.
-                DialogResult n = DialogResult.OK;
+                DialogResult result = DialogResult.OK;
 
                 // If message exists, handle it.
                 if (message != null)
@@ -636,40 +636,40 @@ namespace Nokia.CareSuite.ApplicationLauncher
                         {
                             // Error messages.
                             case ((uint)MsiInstaller.INSTALLMESSAGE.FATALEXIT):
-                                n = HandleError(msg, message, "INSTALLMESSAGE_FATALEXIT");
+                                result = HandleError(msg, message, "INSTALLMESSAGE_FATALEXIT");
                                 break;
                             case ((uint)MsiInstaller.INSTALLMESSAGE.ERROR):
-                                n = HandleError(msg, message, "INSTALLMESSAGE_ERROR");
+                                result = HandleError(msg, message, "INSTALLMESSAGE_ERROR");
                                 break;
                             case ((uint)MsiInstaller.INSTALLMESSAGE.WARNING):
-                                n = HandleWarning(msg, message);
+                                result = HandleWarning(msg, message);
                                 break;
                             case ((uint)MsiInstaller.INSTALLMESSAGE.FILESINUSE):
-                                n = HandleError(msg, message, "INSTALLMESSAGE_FILESINUSE");
+                                result = HandleError(msg, message, "INSTALLMESSAGE_FILESINUSE");
                                 break;
                             case ((uint)MsiInstaller.INSTALLMESSAGE.OUTOFDISKSPACE):
-                                n = HandleError(msg, message, "INSTALLMESSAGE_OUTOFDISKSPACE");
+                                result = HandleError(msg, message, "INSTALLMESSAGE_OUTOFDISKSPACE");
                                 break;
 
                             // Information messages.
                             case ((uint)MsiInstaller.INSTALLMESSAGE.ACTIONSTART):
-                                n = HandleActionStart(msg, message);
+                                result = HandleActionStart(msg, message);
                                 break;
                             case ((uint)MsiInstaller.INSTALLMESSAGE.ACTIONDATA):
-                                n = HandleActionData(msg, message);
+                                result = HandleActionData(msg, message);
                                 break;
                             case ((uint)MsiInstaller.INSTALLMESSAGE.PROGRESS):
-                                n = HandleProgress(msg, message);
+                                result = HandleProgress(msg, message);
                                 break;
 
                             // The next messages are handled with OK response without any additional actions.
                             case ((uint)MsiInstaller.INSTALLMESSAGE.COMMONDATA):
-                                n = HandleCommonData(msg, message);
+                                result = HandleCommonData(msg, message);
                                 break;
                         }
                         // A message type without a case still returns OK, which lets the installer
                         // continue.
-                        return Convert.ToInt32(n);
+                        return Convert.ToInt32(result);
                     }
                     catch (Exception ex)
                     {
@@ -689,10 +689,10 @@ namespace Nokia.CareSuite.ApplicationLauncher
             Trace.TraceInformation("Installing MSI package '{0}'.", msiPackagePath);
 
             // Hide the UI                        
-            IntPtr hwndStyle = IntPtr.Zero;
+            IntPtr windowHandle = IntPtr.Zero;
             // The internal UI is set to none so that only the external handler reports to the
             // user; the previous level is restored in finally.
-            int previousInternalUILevel = MsiInstaller.MsiSetInternalUI((int)MsiInstaller.INSTALLUILEVEL.NONE, ref hwndStyle);
+            int previousInternalUILevel = MsiInstaller.MsiSetInternalUI((int)MsiInstaller.INSTALLUILEVEL.NONE, ref windowHandle);
 
             try
             {
@@ -781,7 +781,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 }
                 newHandler = null;
                 // Restore old UI.
-                MsiInstaller.MsiSetInternalUI(previousInternalUILevel, ref hwndStyle);
+                MsiInstaller.MsiSetInternalUI(previousInternalUILevel, ref windowHandle);
 
                 Trace.TraceInformation("Removing MSI package file from '{0}'", msiPackagePath);
                 // The package is deleted whether the install succeeded or failed, and a failed
@@ -836,15 +836,15 @@ namespace Nokia.CareSuite.ApplicationLauncher
             // Get all processes running on local machine.
             System.Diagnostics.Process[] localAll = System.Diagnostics.Process.GetProcesses();
             // Trim whitespaces from the name. 
-            string replace = currentAppUpdateInfo.ApplicationName.Trim();
+            string processName = currentAppUpdateInfo.ApplicationName.Trim();
             // Remove the whitespaces, so that we can get the name of the process. 
-            replace = String.Join(String.Empty, replace.Split(' '));
+            processName = String.Join(String.Empty, processName.Split(' '));
             // Check if the process is already running, only one instance should be allowed.
             foreach (System.Diagnostics.Process p in localAll)
             {
                 try
                 {
-                    if (p.ProcessName == replace)
+                    if (p.ProcessName == processName)
                     {
                         applicationIsRunning = true;
                         break;

@@ -88,8 +88,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
 
                 CareSuiteTracer<ApplicationLauncher>.WriteInformation("Checking user account rights.");
                 // Guest accounts get a dialog and no core or window, yet Run still returns 0.
-                WindowsPrincipal _principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-                if (!_principal.IsInRole(WindowsBuiltInRole.Guest))
+                WindowsPrincipal principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+                if (!principal.IsInRole(WindowsBuiltInRole.Guest))
                 {
                     InitializeApplicationCore(ApplicationContext);
                     InitializeMainframe();
@@ -371,17 +371,17 @@ namespace Nokia.CareSuite.ApplicationLauncher
 
         private void InitializeApplicationInstallService()
         {
-            ApplicationInstallService m_ApplicationInstallService = new ApplicationInstallService(ApplicationContext.ApplicationCore);
-            m_ApplicationInstallService.StartService();
-            ApplicationContext.ApplicationCore.ServiceManager.AddService<ApplicationInstallService>(m_ApplicationInstallService);
+            ApplicationInstallService applicationInstallService = new ApplicationInstallService(ApplicationContext.ApplicationCore);
+            applicationInstallService.StartService();
+            ApplicationContext.ApplicationCore.ServiceManager.AddService<ApplicationInstallService>(applicationInstallService);
         }
 
         private void InitializeUserCredentialManagetService()
         {
             // This service is registered but not started. GetServerAccessProperties relies only on
             // its registration.
-            UserCredentialManager m_UserCredentialManager = new UserCredentialManager();
-            ApplicationContext.ApplicationCore.ServiceManager.AddService<UserCredentialManager>(m_UserCredentialManager);
+            UserCredentialManager userCredentialManager = new UserCredentialManager();
+            ApplicationContext.ApplicationCore.ServiceManager.AddService<UserCredentialManager>(userCredentialManager);
         }
 
         /// <summary>

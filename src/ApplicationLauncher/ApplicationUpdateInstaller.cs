@@ -258,19 +258,19 @@ namespace Nokia.CareSuite.ApplicationLauncher
         /// <summary>
         /// Adds a new entry in the dictionary for the specified application if it does not exist
         /// </summary>
-        /// <param name="e"></param>
+        /// <param name="loginInfo"></param>
         /// <param name="info"></param>
-        public void LoginInfoReceived(LoginInfo e, ApplicationInfo info)
+        public void LoginInfoReceived(LoginInfo loginInfo, ApplicationInfo info)
         {
-            if (e != null && !this.infosDictionary.ContainsKey(info.ApplicationId))
+            if (loginInfo != null && !this.infosDictionary.ContainsKey(info.ApplicationId))
             {
                 ServerAccessProperties serverAccessProperties = new ServerAccessProperties
                 {
                     ApplicationName = info.FriendlyName,
                     ApplicationVersion = info.Version,
-                    Password = e.Password,
-                    ServerConfiguration = e.ServerConfiguration,
-                    UserName = e.UserName
+                    Password = loginInfo.Password,
+                    ServerConfiguration = loginInfo.ServerConfiguration,
+                    UserName = loginInfo.UserName
                 };
                 this.infosDictionary[info.ApplicationId] = serverAccessProperties;
             }

@@ -185,10 +185,10 @@ namespace Nokia.CareSuite.ApplicationLauncher
         /// <summary>
         /// Reads the update infos.
         /// </summary>
-        /// <param name="readOnlyCollection">The application info collection.</param>
-        internal void ReadUpdateInfos(ReadOnlyCollection<ApplicationInfo> readOnlyCollection)
+        /// <param name="applicationInfos">The application info collection.</param>
+        internal void ReadUpdateInfos(ReadOnlyCollection<ApplicationInfo> applicationInfos)
         {
-            foreach (ApplicationInfo info in readOnlyCollection)
+            foreach (ApplicationInfo info in applicationInfos)
             {
                 // Entries with a null or empty id are skipped. Ids already in the list are skipped
                 // too, so repeated calls add only new applications and never update or remove

@@ -135,15 +135,15 @@ namespace Nokia.CareSuite.ApplicationLauncher
         {
             foreach(var item in userControlList1.Items)
             {
-                ApplicationUpdateInfoDisplay temp = item.Control as ApplicationUpdateInfoDisplay;
+                ApplicationUpdateInfoDisplay display = item.Control as ApplicationUpdateInfoDisplay;
                 // A display matches only when both the application id and the name agree, so two
                 // entries with the same id but different names are told apart.
-                if(temp != null && temp.ApplicationUpdateInfo.ApplicationId == e.ApplicationUpdateInfo.ApplicationId && temp.ApplicationUpdateInfo.ApplicationName == e.ApplicationUpdateInfo.ApplicationName)
+                if(display != null && display.ApplicationUpdateInfo.ApplicationId == e.ApplicationUpdateInfo.ApplicationId && display.ApplicationUpdateInfo.ApplicationName == e.ApplicationUpdateInfo.ApplicationName)
                 {
                     // The launcher is switched to the update view before the check starts, so the
                     // user sees its progress.
                     this.applicationLauncherMainframe.SwitchApplicationToUpdateView(true);
-                    temp.CheckForUpdates();
+                    display.CheckForUpdates();
                     // Only the first matching display is checked.
                     break;
                 }
@@ -153,15 +153,15 @@ namespace Nokia.CareSuite.ApplicationLauncher
         /// <summary>
         /// Add one ApplicationUpdateInfoDisplay for each ApplicationInfo which can be updated.
         /// </summary>
-        /// <param name="readOnlyCollection">
+        /// <param name="applicationUpdateInfos">
         /// List with all ApplicationUpdateInfos.
         /// </param>
-        private void SetApplicationUpdateInfoDisplaysToUi(IEnumerable<ApplicationUpdateInfo> readOnlyCollection)
+        private void SetApplicationUpdateInfoDisplaysToUi(IEnumerable<ApplicationUpdateInfo> applicationUpdateInfos)
         {
             // The permission is read once, so every display built here shares the same install
             // rights until the list is rebuilt.
             bool adminUser = this.controller.IfUserCanInstall();
-            foreach (ApplicationUpdateInfo info in readOnlyCollection)
+            foreach (ApplicationUpdateInfo info in applicationUpdateInfos)
             {
                 // Applications that cannot be updated get no display, which keeps them out of
                 // AnyUpdatesAvailable and FireApplicationUpdate as well.
