@@ -270,13 +270,9 @@ namespace Nokia.CareSuite.ApplicationLauncher
         /// <param name="enable">Enable or Disable</param>
         public void EnableDisableNsuAndInt(bool enable)
         {
-            MethodInvoker myAction = null;
-
             if (this.InvokeRequired)
             {
-                if (myAction == null)
-                    myAction = new MethodInvoker(() => EnableDisableNsuAndInt(enable));
-                Invoke(myAction);
+                Invoke(new MethodInvoker(() => EnableDisableNsuAndInt(enable)));
             }
             else
             {
@@ -312,7 +308,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 serverConfigs[i] = serverConfigurations[i];
             }
 
-            UserCredentialManager uManager = MainframeController.ApplicationCore.ServiceManager.GetService<UserCredentialManager>();
+            UserCredentialManager userCredentialManager = MainframeController.ApplicationCore.ServiceManager.GetService<UserCredentialManager>();
 
             LoginInfo loginInformation = new LoginInfo();
 
@@ -347,7 +343,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                         Refresh();
                         // This runs before areCredentialsValid is set, so an exception here keeps
                         // the loop going and the user is asked again.
-                        uManager.CheckAndSaveCredential(loginInformation.UserName, loginInformation.Password, loginInformation.ServerConfiguration, configurations.ApplicationInfo.FriendlyName, configurations.ApplicationInfo.Version, loginDialog.RememberCredentiials, uManager.GetProxy());
+                        userCredentialManager.CheckAndSaveCredential(loginInformation.UserName, loginInformation.Password, loginInformation.ServerConfiguration, configurations.ApplicationInfo.FriendlyName, configurations.ApplicationInfo.Version, loginDialog.RememberCredentiials, userCredentialManager.GetProxy());
 
                         areCredentialsValid = true;
                         MainframeController.Preferences.PreviousLoginUserName = loginInformation.UserName;
@@ -403,8 +399,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
         internal void ShowPreferencesDialog()
         {
 
-            ApplicationPreferencesManager ulmPrefs = MainframeController.ApplicationCore.ServiceManager.GetService<ApplicationPreferencesManager>();
-            var preferencesDialog = new PreferencesDialog(ulmPrefs);
+            ApplicationPreferencesManager preferencesManager = MainframeController.ApplicationCore.ServiceManager.GetService<ApplicationPreferencesManager>();
+            var preferencesDialog = new PreferencesDialog(preferencesManager);
             if (this.Icon != null)
             {
                 preferencesDialog.Icon = this.Icon;
@@ -764,8 +760,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 {
                     return;
                 }
-                UserCredentialManager uManager = MainframeController.ApplicationCore.ServiceManager.GetService<UserCredentialManager>();
-                UserCredential cookie = uManager.ReadCookie(loginDialog.SelectedServerConfiguration);
+                UserCredentialManager userCredentialManager = MainframeController.ApplicationCore.ServiceManager.GetService<UserCredentialManager>();
+                UserCredential cookie = userCredentialManager.ReadCookie(loginDialog.SelectedServerConfiguration);
                 // Stored credentials fill the fields. Without them the fields are cleared, so a
                 // login from the previous server never stays behind.
                 if (cookie != null)
