@@ -175,10 +175,10 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 if (!string.IsNullOrEmpty(appInfo.Shortcut))
                 {
                     var folder = Path.GetDirectoryName(appInfo.Shortcut);
-                    var iconShortcut = Path.Combine(folder, iconName + ".ico");
-                    if (File.Exists(iconShortcut))
+                    var iconFile = Path.Combine(folder, iconName + ".ico");
+                    if (File.Exists(iconFile))
                     {
-                        using (var icon = new Icon(iconShortcut, new Size(48, 48)))
+                        using (var icon = new Icon(iconFile, new Size(48, 48)))
                         {
                             appInfo.InstallationPacketIcon = icon.ToBitmap();
                         }

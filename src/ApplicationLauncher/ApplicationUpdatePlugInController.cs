@@ -381,8 +381,8 @@ namespace Nokia.CareSuite.ApplicationLauncher
         {
             try
             {
-                    var updateStartWrapper = new InstallStartWrapper(this, updateInfo, infoDisplay);
-                    ThreadPool.QueueUserWorkItem(this.RunInstallUpdate, updateStartWrapper);
+                    var installStartWrapper = new InstallStartWrapper(this, updateInfo, infoDisplay);
+                    ThreadPool.QueueUserWorkItem(this.RunInstallUpdate, installStartWrapper);
             }
             catch (Exception ex)
             {
@@ -575,11 +575,11 @@ namespace Nokia.CareSuite.ApplicationLauncher
         /// </summary>
         internal bool CheckSavedCredentials(ApplicationUpdateInfoDisplay appUpdateDisplay, int appId, string userGroup)
         {
-            foreach (ServerConfiguration server1 in appUpdateDisplay.ApplicationUpdateInfo.UserGroups)
+            foreach (ServerConfiguration server in appUpdateDisplay.ApplicationUpdateInfo.UserGroups)
             {
-                if (string.Compare(server1.Name, userGroup, System.StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(server.Name, userGroup, System.StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    return userCredentialManager.ReadCookieAndSave(server1, appId) != null;
+                    return userCredentialManager.ReadCookieAndSave(server, appId) != null;
                 }
             }
             return false;

@@ -175,9 +175,9 @@ namespace Nokia.CareSuite.ApplicationLauncher.Shell32
 
             // Pads the name up to 520 bytes. For example, "a.txt" takes 10 bytes, leaving 510
             // zeros.
-            int i = (MAX_PATH * 2) - rgb.Length;
+            int paddingLength = (MAX_PATH * 2) - rgb.Length;
 
-            for (int j = 0; j < i; j++)
+            for (int j = 0; j < paddingLength; j++)
             {
                 ms.WriteByte(0);
             }
