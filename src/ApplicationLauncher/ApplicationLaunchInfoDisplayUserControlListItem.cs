@@ -100,7 +100,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
                 // target receives the link bytes rather than a path to the original file.
                 ShellLink shellLink = new ShellLink();
                 shellLink.Load(Control.ApplicationInfo.Shortcut);
-                shellLink.Save((System.Runtime.InteropServices.ComTypes.IStream)linkStream);
+                shellLink.Save(linkStream);
 
                 // Describe the dragged shortcut file.
                 ulong fileSize = (ulong)linkStream.Length;

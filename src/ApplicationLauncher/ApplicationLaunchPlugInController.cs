@@ -261,8 +261,7 @@ namespace Nokia.CareSuite.ApplicationLauncher
         {
             get
             {
-                List<ApplicationInfo> temp = new List<ApplicationInfo>(m_applicationsWithUpdates);
-                return temp.AsReadOnly();  
+                return new List<ApplicationInfo>(m_applicationsWithUpdates).AsReadOnly();
             }
         }
 
