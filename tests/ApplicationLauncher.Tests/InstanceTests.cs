@@ -18,7 +18,7 @@ using Xunit;
 namespace Nokia.CareSuite.ApplicationLauncher.Tests
 {
     /// <summary>
-    /// Single instance and the -update message (J9), About (J12), Exit (J14), untrapped exceptions (J15).
+    /// Single instance and the -update message, About, Exit, untrapped exceptions.
     /// </summary>
     public class InstanceTests
     {
