@@ -74,7 +74,7 @@ __attribute__((constructor)) static void find_placeholder(void)
     const unsigned char *p, *end;
     const char *slash;
     char *library;
-    size_t directory, o = 0;
+    size_t directoryLength, o = 0;
     uint16_t *path;
 
     if (dladdr((void *)find_placeholder, &info) == 0 || info.dli_fname == NULL
@@ -82,15 +82,15 @@ __attribute__((constructor)) static void find_placeholder(void)
         return;
     }
     slash = strrchr(library, '/');
-    directory = slash != NULL ? (size_t)(slash - library) + 1 : 0;
-    path = malloc((directory + sizeof(fileName)) * sizeof(uint16_t));
+    directoryLength = slash != NULL ? (size_t)(slash - library) + 1 : 0;
+    path = malloc((directoryLength + sizeof(fileName)) * sizeof(uint16_t));
     if (path == NULL) {
         free(library);
         return;
     }
     /* The library's directory is UTF-8; each character takes at most as many units. */
     p = (const unsigned char *)library;
-    for (end = p + directory; p < end;) {
+    for (end = p + directoryLength; p < end;) {
         uint32_t c = *p++;
         int more = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
         c &= more == 3 ? 0x07 : more == 2 ? 0x0F : more == 1 ? 0x1F : 0x7F;

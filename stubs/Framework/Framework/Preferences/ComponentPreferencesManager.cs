@@ -111,8 +111,7 @@ namespace Nokia.CareSuite.Framework.Preferences
             XmlNode node = m_Document.DocumentElement;
             foreach (string name in path.Split('/'))
             {
-                XmlNode child = node.SelectSingleNode(name) ?? node.AppendChild(m_Document.CreateElement(name));
-                node = child;
+                node = node.SelectSingleNode(name) ?? node.AppendChild(m_Document.CreateElement(name));
             }
             node.InnerText = text ?? string.Empty;
         }
